@@ -1,0 +1,37 @@
+using System;
+
+using Microsoft.Xna.Framework;
+
+namespace TalreNo
+{
+    public sealed class ObvofenConstants
+    {
+        public const string Char_Version = "GMFVertV100";
+        public const string Char_Metadata = "GMFMetaV100";
+        public const string Char_Format = "GMFBodyV100";
+
+        public const string Str_ContentManager = "ObvofenMapContentManager";
+    }
+
+    /// <summary>
+    /// A linked container between a Obvofen mesh template and a renderable
+    /// mesh in a ObvofenMap.
+    /// </summary>
+    public struct ObvofenMapEdge
+    {
+        public string Name;
+        public short Index;
+    }
+
+    public enum ObvofenMapPickupType
+    {
+        /// <summary>
+        /// Unknown is -1, so Gem is 0 and Heart 1; a zero-initialised field reads as Gem, not
+        /// Unknown.
+        /// </summary>
+        Unknown = -1,
+
+        Gem,
+        Heart,
+    }
+}
