@@ -22,16 +22,4 @@ namespace TalreNo
         public string Name;
         public short Index;
     }
-
-    public enum ObvofenMapPickupType
-    {
-        /// <summary>
-        /// Unknown is -1, so Gem is 0 and Heart 1; a zero-initialised field reads as Gem, not
-        /// Unknown.
-        /// </summary>
-        Unknown = -1,
-
-        Gem,
-        Heart,
-    }
 }

@@ -95,8 +95,8 @@ namespace TalreNo
 
                             indices.Clear();
 
-                            // Names starting with "key" in any case become keys. ToKey appends to
-                            // positions and replaces the list, so it is passed by ref.
+                            // Names starting with "key" in any case become keys, placed at the
+                            // average of their positions.
                             if (currentMesh.Name.ToLower().StartsWith("key"))
                                 keys.Add(currentMesh.ToKey(ref positions));
                             else

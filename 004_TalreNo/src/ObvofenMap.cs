@@ -318,9 +318,8 @@ namespace TalreNo
             // Get _init.lev file
             var file = new FileInfo(filename);
             // The LEV file must sit in the same directory as the OBJ and be named exactly
-            // _init.lev. TrimEnd keeps a root directory such as C:\ from gaining a second
-            // backslash.
-            var path = file.DirectoryName.TrimEnd('\\') + "\\_init.lev";
+            // _init.lev.
+            var path = Path.Combine(file.DirectoryName, "_init.lev");
 
             if (File.Exists(path))
             {
@@ -338,7 +337,7 @@ namespace TalreNo
                     Color.Yellow, Color.Orange, Color.Purple
                 };
 
-                // Keys beyond the number of doors keep DoorName "Door" and white. The colours
+                // Keys beyond the number of doors keep an empty DoorName and no colour. The colours
                 // array has six entries, so this step handles at most six pairs.
                 for (int i = 0; i < this.Keys.Length; i++)
                 {

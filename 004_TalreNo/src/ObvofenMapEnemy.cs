@@ -34,6 +34,20 @@ namespace TalreNo
         public Vector3 Position { get; set; }
 
         /// <summary>
+        /// Gets or sets the path that will be followed by this enemy's instance; stored as a name
+        /// string and not resolved here.
+        /// </summary>
+        [ContentSerializer]
+        public string Path { get; set; }
+
+        /// <summary>
+        /// Gets or sets the speed multiplier for the enemy's movements. Every constructor defaults
+        /// it to 1; no range is enforced.
+        /// </summary>
+        [ContentSerializer]
+        public double Speed { get; set; }
+
+        /// <summary>
         /// Parameterless constructor for content deserialization; defaults to an untyped enemy at
         /// the origin with no constraint, moving Forward.
         /// </summary>
@@ -43,6 +57,17 @@ namespace TalreNo
             Constraint = "";
             Direction = ObvofenMapEntityDirection.Forward;
             Position = Vector3.Zero;
+            Path = "";
+            Speed = 1;
+        }
+
+        /// <summary>
+        /// Creates a new instance of the ObvofenMapEnemy class with the given path.
+        /// </summary>
+        /// <param name="path"></param>
+        public ObvofenMapEnemy(string path) : this()
+        {
+            this.Path = path;
         }
 
         /// <summary>
@@ -56,6 +81,8 @@ namespace TalreNo
             // Position comes from the level's x,y pair, so Y is always 0 when read from a LEV
             // file.
             this.Position = position;
+            this.Path = "";
+            this.Speed = 1;
         }
     }
 }

@@ -3,6 +3,9 @@ using Microsoft.Xna.Framework.Content;
 
 namespace TalreNo
 {
+    /// <summary>
+    /// An object created to define data for a key in a Obvofen game map file.
+    /// </summary>
     public sealed class ObvofenMapKey
     {
         [ContentSerializer]
@@ -41,6 +44,39 @@ namespace TalreNo
             Name = name;
             Position = position;
             DoorName = "";
+        }
+
+        /// <summary>
+        /// Creates a new instance of the ObvofenMapKey class.
+        /// </summary>
+        /// <param name="position"></param>
+        public ObvofenMapKey(Vector3 position)
+        {
+            this.Position = position;
+            this.Name = "Key";
+            this.DoorName = "Door";
+            this.Color = Color.White;
+        }
+
+        /// <summary>
+        /// Creates a new instance of the ObvofenMapKey class.
+        /// </summary>
+        /// <param name="position"></param>
+        /// <param name="doorName"></param>
+        public ObvofenMapKey(Vector3 position, string name, string doorName)
+        {
+            this.Position = position;
+            this.Name = name;
+            this.DoorName = doorName;
+            this.Color = Color.White;
+        }
+
+        public ObvofenMapKey(Vector3 position, string name, string doorName, Color color)
+        {
+            this.Position = position;
+            this.Name = name;
+            this.DoorName = doorName;
+            this.Color = color;
         }
     }
 }

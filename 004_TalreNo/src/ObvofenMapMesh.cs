@@ -88,6 +88,29 @@ namespace TalreNo
             DoorIsTrap = name.ToLower().Contains("trap");
         }
         
+        /// <summary>
+        /// Creates a new instance of the ObvofenMapMesh class with the given
+        /// name and collision traits.
+        /// </summary>
+        /// <param name="name"><see cref="Name"/></param>
+        /// <param name="colliders"><see cref="Colliders"/></param>
+        public ObvofenMapMesh(string name, ObvofenMapCollisionMap colliders)
+        {
+            // This constructor leaves Indices null.
+            this.Name = name;
+            this.Colliders = colliders;
+        }
+
+        /// <summary>
+        /// Creates a new instance of the ObvofenMapMesh class with the given
+        /// name and mesh indices.
+        /// </summary>
+        /// <param name="name"></param>
+        /// <param name="indices"></param>
+        public ObvofenMapMesh(string name, IEnumerable<short> indices) : this(name, indices.ToArray())
+        {
+        }
+
         internal void SetData(IEnumerable<short> indices)
         {
             Indices = indices.ToArray();
@@ -107,6 +130,11 @@ namespace TalreNo
             // With no indices this divides a zero vector by zero, so the position becomes NaN.
             total /= Indices.Length;
             return new ObvofenMapKey(Name, total);
+        }
+
+        public override string ToString()
+        {
+            return this.Name;
         }
     }
 }

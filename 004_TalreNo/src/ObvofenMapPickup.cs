@@ -50,7 +50,7 @@ namespace TalreNo
         public ObvofenMapPickup()
         {
             this.Position = Vector3.Zero;
-            // Unknown is -1, so a pickup built here is told apart from a Gem, which is 0.
+            // Unknown is the first member, so a pickup built here has no type yet.
             this.Type = ObvofenMapPickupType.Unknown;
         }
 
