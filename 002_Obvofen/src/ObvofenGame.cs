@@ -13,6 +13,7 @@ namespace Obvofen
             Content.RootDirectory = "Content";
             // Gamer services must be registered as a component before the Guide can be used.
             Components.Add(new GamerServicesComponent(this));
+            Components.Add(new Microsoft.Xna.Framework.Input.VirtualGamePad(this));
         }
 
         public ObvofenGame(bool debug)

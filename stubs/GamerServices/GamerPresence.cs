@@ -1,0 +1,22 @@
+// Stand-in for XNA 4's gamer presence (the status line other players see), keeping the mode set.
+namespace Microsoft.Xna.Framework.GamerServices
+{
+    public enum GamerPresenceMode
+    {
+        BattlingBoss,
+        CampaignMode,
+        InSurvivalGame,
+        Paused,
+        Winning,
+
+        /// <summary>
+        /// The roster menu names this mode by its number.
+        /// </summary>
+        AtMenu = 46
+    }
+
+    public sealed class GamerPresence
+    {
+        public GamerPresenceMode PresenceMode { get; set; }
+    }
+}
