@@ -2,6 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Obvofen.Pipeline.Lib;
+using DiagramCollisionMap = TalreNo.ObvofenMapCollisionMap;
 
 namespace Obvofen.Core
 {

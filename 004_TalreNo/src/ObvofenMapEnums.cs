@@ -26,6 +26,11 @@ namespace TalreNo
         WorldMesh,
 
         /// <summary>
+        /// The collision mesh, named WorldMesh.
+        /// </summary>
+        World = WorldMesh,
+
+        /// <summary>
         /// Treated as a door.
         /// </summary>
         Door,
@@ -53,7 +58,46 @@ namespace TalreNo
         HealthPickup,
         AmmoPickup,
         BossTrigger,
-        Star
+        Star,
+
+        /// <summary>
+        /// Skipped by the play scene; it makes no pickup entity.
+        /// </summary>
+        DuplicatorKey,
+
+        // The names the game uses join the members above. A level's health, ammo and star
+        // pickups have visible models; a weapon pickup's model (Front, Rear and so on) starts
+        // hidden until its boss dies, except the PowerUp; and a boss drops the pickup its
+        // handler takes.
+        RecoverShield = HealthPickup,
+        RecoverSuperWeaponAmmo = AmmoPickup,
+        FullAmmoSuperWeapon = Star,
+        OpenStar = Star,
+        FrontA = WeaponPulseDriver,
+        PulseAmmo = WeaponPulseDriver,
+        RapidPulveriser = WeaponPulseDriver,
+        FrontB = WeaponPlasmaBeam,
+        PlasmaAmmo = WeaponPlasmaBeam,
+        LeftRrontA = WeaponGravikPulsar,
+        GravikAmmo = WeaponGravikPulsar,
+        WeaponGiantClaw = WeaponGravikPulsar,
+        LeftRrontB = WeaponPlasmaBurner,
+        BurnerAmmo = WeaponPlasmaBurner,
+        PlasmaBurner = WeaponPlasmaBurner,
+        RightRrontA = WeaponArmedPoxy,
+        ProxyAmmo = WeaponArmedPoxy,
+        Proxy = WeaponArmedPoxy,
+        RightRrontB = WeaponNovaBetty,
+        NovaBetty = WeaponNovaBetty,
+        RearA = WeaponWaverCharge,
+        WaverCharger = WeaponWaverCharge,
+        PowerUp = WeaponWarhead,
+        WarheadAmmo = WeaponWarhead,
+
+        /// <summary>
+        /// A boss trigger takes the last hidden weapon model.
+        /// </summary>
+        RearB = BossTrigger
     }
     /// <summary>
     /// NotDoor marks meshes that are not doors; the rest are door states.
@@ -86,6 +130,11 @@ namespace TalreNo
         Locking,
 
         /// <summary>
+        /// A closing door is locking: it ends Locked.
+        /// </summary>
+        Closing = Locking,
+
+        /// <summary>
         /// The door is now locked.
         /// </summary>
         Locked
@@ -98,6 +147,12 @@ namespace TalreNo
         Forward,
         Backward,
         Left,
-        Right
+        Right,
+
+        // Compass names for fixed entities such as turrets, beside the relative ones.
+        North,
+        South,
+        East,
+        West
     }
 }

@@ -10,6 +10,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using SpriteEffect = Obvofen.Core.Factories.Entities.SpriteEffect;
 #endregion
 
 namespace Obvofen.Core.Pooling

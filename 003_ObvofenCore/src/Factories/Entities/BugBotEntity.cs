@@ -4,6 +4,7 @@ using TalreNo;
 using Obvofen.Core;
 using Microsoft.Xna.Framework;
 using Obvofen.Core.Factories.Weapons;
+using Obvofen.Core.Factories.Scenes;
 
 namespace Obvofen.Core.Factories.Entities
 {

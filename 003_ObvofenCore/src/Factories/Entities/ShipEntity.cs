@@ -4,6 +4,7 @@ using Obvofen.Core.Managers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Obvofen.Pipeline.Lib;
+using TalreNo.Legacy;
 
 
 namespace Obvofen.Core.Factories.Entities {

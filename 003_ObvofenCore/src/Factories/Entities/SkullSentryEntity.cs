@@ -234,7 +234,7 @@ namespace Obvofen.Core.Factories.Entities
 
         private void SetOpacity(float opacity)
         {
-            for (int i = 0; i < Model.Meshes.Count; i++)
+            for (int i = 0; i < Model.Meshes.Length; i++)
             {
                 Model.Meshes[i].Opacity = opacity;
             }
@@ -246,7 +246,7 @@ namespace Obvofen.Core.Factories.Entities
         /// </summary>
         private void IncreaseOpacity(float opacity)
         {
-            for (int i = 0; i < Model.Meshes.Count; i++)
+            for (int i = 0; i < Model.Meshes.Length; i++)
             {
                 Model.Meshes[i].Opacity += opacity;
             }

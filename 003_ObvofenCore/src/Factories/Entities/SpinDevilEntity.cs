@@ -2,6 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using Obvofen.Core.Factories.Scenes;
 
 namespace Obvofen.Core.Factories.Entities
 {

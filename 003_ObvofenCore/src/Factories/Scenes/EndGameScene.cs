@@ -256,7 +256,7 @@ namespace Obvofen.Core.Factories.Scenes
             SpriteBatch.Draw(UI.WhiteSquare, SlideRects[4], Color.Black * (1f - SlideOpacities[4]));
             SpriteBatch.Draw(UI.WhiteSquare, SlideRects[5], Color.Black * (1f - SlideOpacities[5]));
 
-            SpriteBatch.Draw(CreditsTexture, this.Engine.Device.Viewport.Bounds, Color.White * CreditsOpacity);
+            SpriteBatch.Draw(CreditsTexture, Engine.Device.Viewport.Bounds, Color.White * CreditsOpacity);
 
             SpriteBatch.End();
             base.Draw(gameTime);
@@ -264,7 +264,7 @@ namespace Obvofen.Core.Factories.Scenes
 
         private void NextCredit()
         {
-            if (Messages.state != MessageState.None)
+            if (Messages.state != MessageBoxState.Hidden)
             {
                 return;
             }

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 using Obvofen.Pipeline.Lib;
-using Obvofen.Pipeline.Source;
 using Obvofen.Core.Managers;
 using Obvofen.Core.Factories.Entities;
 using Obvofen.Core.Pooling;
@@ -16,8 +15,6 @@ using Obvofen.Core.Factories.Weapons;
 using TalreNo;
 using TalreNo.Modelling;
 
-using FontMoire = Obvofen.Core.Factories.Fonts.Moire;
-using FontWascoSans = Obvofen.Core.Factories.Fonts.WascoSans;
 using Obvofen.Core.Factories.RuleSets;
 
 namespace Obvofen.Core.Factories.Scenes
@@ -173,7 +170,7 @@ namespace Obvofen.Core.Factories.Scenes
 			DiagramModel.Shader.ShipPosition = PlayerShip.Position;
 
 			this.Camera = new PlayCamera(Level.Model.Map.SpawnPoints[0].Position);
-			this.Camera.Zoom = 4f;
+			((PlayCamera)this.Camera).Zoom = 4f;
 			this.Camera.RotationY = 270f;
 
 			// Finish Point Model

@@ -1,0 +1,75 @@
+using System.IO;
+using System.Linq;
+using Obvofen.Core;
+using Obvofen.Core.Factories.Projectiles;
+using TalreNo;
+using Xunit;
+
+namespace Obvofen.Tests
+{
+    public class GameRulesTests
+    {
+        [Theory]
+        [InlineData(ObvofenMapPickupType.RapidPulveriser, ObvofenMapPickupType.PulseAmmo)]
+        [InlineData(ObvofenMapPickupType.PlasmaBurner, ObvofenMapPickupType.BurnerAmmo)]
+        [InlineData(ObvofenMapPickupType.Proxy, ObvofenMapPickupType.ProxyAmmo)]
+        [InlineData(ObvofenMapPickupType.WeaponGiantClaw, ObvofenMapPickupType.GravikAmmo)]
+        public void BossDropReachesItsHandler(ObvofenMapPickupType drop, ObvofenMapPickupType handled)
+        {
+            Assert.Equal(handled, drop);
+        }
+
+        [Fact]
+        public void EveryShotNamesARegisteredGroup()
+        {
+            // The groups ProjectilePool.Create registers, in its order.
+            var registered = new[]
+            {
+                ProjectileType.PlayerLaser, ProjectileType.PlayerPlasmaCannon, ProjectileType.EyeBotPlasmaCannon,
+                ProjectileType.QuadBotWeapon, ProjectileType.DuTankWeapon, ProjectileType.ClawFishWeapon,
+                ProjectileType.LaserTurretWeapon, ProjectileType.BugBotWeapon, ProjectileType.PlayerRapidPulveriser,
+                ProjectileType.PlayerGravikPulsar, ProjectileType.PlayerPlasmaBurner, ProjectileType.WallTurretCannon,
+                ProjectileType.GiantClawFishWeapon, ProjectileType.AdeamusBlast, ProjectileType.PlayerProxy,
+                ProjectileType.PlayerNovaBetty, ProjectileType.EnemyNovaBetty, ProjectileType.PlayerWarhead
+            };
+            Assert.Equal(registered.Length, registered.Distinct().Count());
+
+            var shot = new short[]
+            {
+                ProjectileType.SkarKageLaser, ProjectileType.SkarKagePlasmaCannon, ProjectileType.EnemyProjectile,
+                ProjectileType.AdeBoss, ProjectileType.AdeExploder,
+                (short)ProjectileID.GiantClawFish, (short)ProjectileID.DeathTankCannon, (short)ProjectileID.DeathTankTurret,
+                (short)ProjectileTemplate.Laser, (short)ProjectileTemplate.PlasmaCannon,
+                (short)ProjectileTemplate.PlayerPlasmaCannon, (short)ProjectileTemplate.PlayerNovaBetty,
+                // The literal ids weapons shoot: laser, bug bot, skull sentry, brain bot and queen, proxy, Nova Betty.
+                0, 6, 10, 12, 13, 14
+            };
+            Assert.All(shot, id => Assert.Contains(id, registered));
+            // The ids literal shooters use are the groups they are meant for.
+            Assert.Equal(new short[] { ProjectileType.PlayerLaser, ProjectileType.BugBotWeapon, ProjectileType.PlayerProxy, ProjectileType.PlayerNovaBetty },
+                new short[] { 0, 6, 13, 14 });
+            // A weapon's HUD icon is a position in Create's order.
+            Assert.Equal(ProjectileType.PlayerPlasmaBurner, registered[(int)ProjectileTemplate.PlasmaCannon]);
+            Assert.Equal(ProjectileType.PlayerWarhead, registered[(int)ProjectileTemplate.NovaBetty]);
+        }
+
+        [Fact]
+        public void MapDirectionsReadBackByName()
+        {
+            var names = new[] { "North", "South", "East", "West", "Forward", "Backward", "Left", "Right" };
+            var path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(path, "positions 0,0 1,0\nmesh WorldMesh 0 1\n" +
+                    string.Join("\n", names.Select((n, i) => string.Format("entity WallTurret {0},1 {1} ", i, n))));
+                var read = ObvofenMap.Load(path).Enemies.Select(e => e.Direction.ToString());
+                Assert.Equal(names, read);
+                Assert.Equal(names.Length, ObvofenMap.Load(path).Enemies.Select(e => e.Direction).Distinct().Count());
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
