@@ -57,14 +57,17 @@ namespace Obvofen.Tests
         public void MapDirectionsReadBackByName()
         {
             var names = new[] { "North", "South", "East", "West", "Forward", "Backward", "Left", "Right" };
+            var expected = new[]
+            {
+                ObvofenMapEntityDirection.Forward, ObvofenMapEntityDirection.Backward, ObvofenMapEntityDirection.Right, ObvofenMapEntityDirection.Left,
+                ObvofenMapEntityDirection.Forward, ObvofenMapEntityDirection.Backward, ObvofenMapEntityDirection.Left, ObvofenMapEntityDirection.Right
+            };
             var path = Path.GetTempFileName();
             try
             {
                 File.WriteAllText(path, "positions 0,0 1,0\nmesh WorldMesh 0 1\n" +
                     string.Join("\n", names.Select((n, i) => string.Format("entity WallTurret {0},1 {1} ", i, n))));
-                var read = ObvofenMap.Load(path).Enemies.Select(e => e.Direction.ToString());
-                Assert.Equal(names, read);
-                Assert.Equal(names.Length, ObvofenMap.Load(path).Enemies.Select(e => e.Direction).Distinct().Count());
+                Assert.Equal(expected, ObvofenMap.Load(path).Enemies.Select(e => e.Direction));
             }
             finally
             {

@@ -149,10 +149,11 @@ namespace TalreNo
         Left,
         Right,
 
-        // Compass names for fixed entities such as turrets, beside the relative ones.
-        North,
-        South,
-        East,
-        West
+        // Compass names for fixed entities such as turrets, beside the relative ones: north is
+        // forward (-Z), so a turret's entity and its weapon read the same value.
+        North = Forward,
+        South = Backward,
+        East = Right,
+        West = Left
     }
 }
