@@ -131,9 +131,10 @@ namespace Obvofen.Core
             // DeviceManager is null.
             ChangeResolution(1920, 1080);
 
-            // Scenes always render at 1920x1080 with 4x multisampling. The result is then scaled
-            // to the real viewport.
-            BackBuffer = new RenderTarget2D(Device, 1920, 1080, true, SurfaceFormat.Color, DepthFormat.Depth24Stencil8, 4, RenderTargetUsage.DiscardContents);
+            // Scenes always render at 1920x1080 with a depth buffer and no multisampling, since
+            // MonoGame 3.8.3 on OpenGL draws a multisampled target that has depth as plain black.
+            // The result is then scaled to the real viewport.
+            BackBuffer = new RenderTarget2D(Device, 1920, 1080, true, SurfaceFormat.Color, DepthFormat.Depth24Stencil8, 0, RenderTargetUsage.DiscardContents);
             // Captured once after the resolution change. A later change of the device size will
             // not update this rectangle.
             RealDrawBounds = Device.Viewport.Bounds;

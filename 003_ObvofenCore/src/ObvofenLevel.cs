@@ -36,14 +36,14 @@ namespace Obvofen.Core
         public PlayerProfileLevel ProfileLevel { get; set; }
 
         /// <summary>
-        /// Lists every level in Content/NewLevels, sorted by path. Compiled .xnb files come back as
+        /// Lists every level in the game folder's Content/NewLevels, sorted by path. Compiled .xnb files come back as
         /// content names without the extension; .gmf files come back as raw file paths. Any other
         /// file is skipped.
         /// </summary>
         public static string[] GetLevelPaths()
         {
             var paths = new List<string>();
-            foreach (var file in Directory.GetFiles("Content/NewLevels"))
+            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Content/NewLevels")))
             {
                 var info = new FileInfo(file);
                 switch (info.Extension.ToLower().Replace(".", ""))
