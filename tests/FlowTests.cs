@@ -25,38 +25,13 @@ namespace Obvofen.Tests
             host.Restart();
         }
 
-        private static PlayScene Play(GameHost host)
-        {
-            return (PlayScene)host.Scene;
-        }
-
-        /// <summary>
-        /// Flies the ship straight at a point of the map with the left stick, heading unchanged,
-        /// until it gets there or the play stops.
-        /// </summary>
-        private static void FlyTo(GameHost host, float x, float z)
-        {
-            host.Invoke(() =>
-            {
-                var ship = Play(host).PlayerShip;
-                for (int i = 0; i < 600 && Play(host).State == PlayScene.PlaySceneState.Playing && Vector2.Distance(new Vector2(ship.Position.X, ship.Position.Z), new Vector2(x, z)) > 0.3f; i++)
-                {
-                    var dx = x - ship.Position.X;
-                    var dz = z - ship.Position.Z;
-                    host.Pad.SetSticks(new Vector2(MathHelper.Clamp(dx * 3, -1, 1), dz < -0.1f ? 1 : dz > 0.1f ? -1 : 0), Vector2.Zero, 0, 0);
-                    host.Game.RunOneFrame();
-                }
-                host.Pad.Release();
-            });
-        }
-
         private static void StartLevelOne(GameHost host)
         {
             host.StartToMainMenu();
             host.Press(Buttons.A);
             host.WaitForScene("RosterMenu");
             host.Press(Buttons.A);
-            host.RunUntil(() => host.Scene is PlayScene && Play(host).State == PlayScene.PlaySceneState.Playing);
+            host.RunUntil(() => host.Scene is PlayScene && host.Play.State == PlayScene.PlaySceneState.Playing);
         }
 
         [Fact]
@@ -72,23 +47,23 @@ namespace Obvofen.Tests
         public void MainMenuOpensTheLevelSelectWhichStartsLevelOne()
         {
             StartLevelOne(host);
-            Assert.Equal("Level 1", Play(host).LevelProfile.Title);
+            Assert.Equal("Level 1", host.Play.LevelProfile.Title);
         }
 
         [Fact]
         public void FlyingLevelOneToItsFinishCompletesItAndNextLevelStartsLevelTwo()
         {
             StartLevelOne(host);
-            FlyTo(host, 2, -8);
-            Assert.True(host.Invoke(() => Play(host).Level.Model.Map.Keys[0].PickedUp));
-            FlyTo(host, 6, -9);
-            Assert.InRange(Vector3.Distance(new Vector3(6, 0, -9), host.Invoke(() => Play(host).PlayerShip.Position)), 0, 0.5f);
-            FlyTo(host, 6, -16);
-            host.RunUntil(() => Play(host).State == PlayScene.PlaySceneState.Complete);
+            host.FlyTo(2, -8);
+            Assert.True(host.Invoke(() => host.Play.Level.Model.Map.Keys[0].PickedUp));
+            host.FlyTo(6, -9);
+            Assert.InRange(Vector3.Distance(new Vector3(6, 0, -9), host.Invoke(() => host.Play.PlayerShip.Position)), 0, 0.5f);
+            host.FlyTo(6, -16);
+            host.RunUntil(() => host.Play.State == PlayScene.PlaySceneState.Complete);
 
             host.Press(Buttons.DPadUp);
             host.Press(Buttons.A);
-            host.RunUntil(() => host.Scene is PlayScene && Play(host).LevelProfile.Title == "Level 2");
+            host.RunUntil(() => host.Scene is PlayScene && host.Play.LevelProfile.Title == "Level 2");
             Assert.True(Engine.PlayerProfile.Levels[0].IsComplete);
         }
 
@@ -126,12 +101,10 @@ namespace Obvofen.Tests
             {
                 for (int i = 0; i < 4; i++)
                     Engine.PlayerProfile.Levels[i].IsComplete = true;
-                RuleSet.CreateInstance(RuleSetType.SingleCampaign);
-                Engine.Scenes.Add(new PlayScene(Engine.PlayerProfile.Levels[4]), true);
             });
-            host.RunUntil(() => Play(host).State == PlayScene.PlaySceneState.Playing);
-            host.Invoke(() => Play(host).PlayerShip.Position = Play(host).Level.Model.Map.FinishPoint.Center);
-            host.RunUntil(() => Play(host).State == PlayScene.PlaySceneState.Complete);
+            host.StartLevel(4);
+            host.Invoke(() => host.Play.PlayerShip.Position = host.Play.Level.Model.Map.FinishPoint.Center);
+            host.RunUntil(() => host.Play.State == PlayScene.PlaySceneState.Complete);
             host.Press(Buttons.DPadUp);
             host.Press(Buttons.A);
             host.RunUntil(() => host.Scene is EndDemoScene);

@@ -6,6 +6,7 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Obvofen.Core;
+using Obvofen.Core.Factories.Scenes;
 using Xunit;
 
 namespace Obvofen.Tests
@@ -147,6 +148,68 @@ namespace Obvofen.Tests
             WaitForScene("SelectController");
             Press(Buttons.Start);
             WaitForScene("MainMenu");
+        }
+
+        public PlayScene Play
+        {
+            get { return (PlayScene)Scene; }
+        }
+
+        /// <summary>
+        /// Flies the ship straight at a point of the map with the left stick, whatever its
+        /// heading, until it gets there or the play stops.
+        /// </summary>
+        public void FlyTo(float x, float z)
+        {
+            Invoke(() =>
+            {
+                var ship = Play.PlayerShip;
+                for (int i = 0; i < 600 && Play.State == PlayScene.PlaySceneState.Playing && Vector2.Distance(new Vector2(ship.Position.X, ship.Position.Z), new Vector2(x, z)) > 0.3f; i++)
+                {
+                    var heading = MathHelper.ToRadians(ship.RotationY);
+                    var toTarget = new Vector3(x, 0, z) - ship.Position;
+                    float ahead = Vector3.Dot(toTarget, new Vector3((float)-Math.Sin(heading), 0, (float)-Math.Cos(heading)));
+                    float right = Vector3.Dot(toTarget, new Vector3((float)Math.Cos(heading), 0, (float)-Math.Sin(heading)));
+                    Pad.SetSticks(new Vector2(MathHelper.Clamp(right * 3, -1, 1), ahead > 0.1f ? 1 : ahead < -0.1f ? -1 : 0), Vector2.Zero, 0, 0);
+                    Game.RunOneFrame();
+                }
+                Pad.Release();
+            });
+        }
+
+        /// <summary>
+        /// Turns the ship with the right stick until it heads the given way (degrees, 0 is -Z).
+        /// </summary>
+        public void TurnTo(float degrees)
+        {
+            Invoke(() =>
+            {
+                var ship = Play.PlayerShip;
+                for (int i = 0; i < 600; i++)
+                {
+                    float error = MathHelper.WrapAngle(MathHelper.ToRadians(degrees - ship.RotationY));
+                    if (Math.Abs(error) < MathHelper.ToRadians(3))
+                        break;
+                    // Pushing right turns clockwise, lowering the heading; the push stays clear of
+                    // the stick's dead zone.
+                    Pad.SetSticks(Vector2.Zero, new Vector2(-Math.Sign(error) * MathHelper.Clamp(Math.Abs(error), 0.4f, 1), 0), 0, 0);
+                    Game.RunOneFrame();
+                }
+                Pad.Release();
+            });
+        }
+
+        /// <summary>
+        /// Starts a level the way the level select does, and waits for its intro to end.
+        /// </summary>
+        public void StartLevel(int index)
+        {
+            Invoke(() =>
+            {
+                RuleSet.CreateInstance(RuleSetType.SingleCampaign);
+                Engine.Scenes.Add(new PlayScene(Engine.PlayerProfile.Levels[index]), true);
+            });
+            RunUntil(() => Engine.Scenes.CurrentScene is PlayScene && Play.State == PlayScene.PlaySceneState.Playing);
         }
 
         public void Dispose()

@@ -64,6 +64,7 @@ namespace TalreNo
         {
             this.Position = position;
             this.Type = type;
+            this.InitRuntime();
         }
 
         #endregion
@@ -71,8 +72,9 @@ namespace TalreNo
         #region Runtime Fields
 
         /// <summary>
-        /// Runtime fields are marked ContentSerializerIgnore and are not saved; after loading, call
-        /// InitRuntime before using them. Until then Bounds is an empty sphere at the origin.
+        /// Runtime fields are marked ContentSerializerIgnore and are not saved; a pickup made with
+        /// a position starts initialised, and after loading, call InitRuntime before using them.
+        /// Until then Bounds is an empty sphere at the origin.
         /// </summary>
         private BoundingSphere _bounds;
         /// <summary>

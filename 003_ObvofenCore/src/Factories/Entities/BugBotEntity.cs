@@ -191,6 +191,7 @@ namespace Obvofen.Core.Factories.Entities
 			}
 			
 			Owner.Messages.Show("Boss Defeated: Bug Bot", TimeSpan.FromSeconds(3));
+			Owner.Level.Model.Map["Door.UnkeyedExit"].DoorState = ObvofenMapDoorState.Open;
         }
     }
 }

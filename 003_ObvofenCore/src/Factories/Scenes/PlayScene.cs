@@ -185,8 +185,10 @@ namespace Obvofen.Core.Factories.Scenes
 			});
 
 			State = PlaySceneState.Intro;
-            LoadContentEnemies();
+			// The level's own pickups come first, so a boss's reward, added to the map by the
+			// boss, keeps the locked state the boss gives it.
 			LoadContentPickups();
+            LoadContentEnemies();
 			LoadContentHUD();
 			LoadContentUI();
 

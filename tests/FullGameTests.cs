@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Obvofen.Core;
+using Obvofen.Core.Factories.Scenes;
+using Xunit;
+
+namespace Obvofen.Tests
+{
+    /// <summary>
+    /// The full game, which begins only once a test's own call makes the Guide stand-in answer
+    /// purchased: sign-in, the storage stand-in's folder, saving and loading the profile.
+    /// </summary>
+    [Collection("Game")]
+    public class FullGameTests : IDisposable
+    {
+        private readonly GameHost host;
+        private readonly string storage = Path.Combine(Path.GetTempPath(), "obvofen-storage-" + Guid.NewGuid().ToString("N"));
+
+        public FullGameTests(GameHost host)
+        {
+            this.host = host;
+            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", storage);
+            Guide.Purchased = true;
+            host.Restart();
+        }
+
+        public void Dispose()
+        {
+            Guide.Purchased = false;
+            host.Invoke(() => SignedInGamer.SignOut(PlayerIndex.One));
+            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", null);
+            if (Directory.Exists(storage))
+                Directory.Delete(storage, true);
+            else if (File.Exists(storage))
+                File.Delete(storage);
+        }
+
+        private string ProfileFile
+        {
+            get { return Path.Combine(storage, "Obvofen", "player.diz"); }
+        }
+
+        /// <summary>
+        /// Presses Start; with nobody signed in the game asks the Guide for a sign-in, and the
+        /// gamer signs in through the stand-in's event. The profile then loads from storage.
+        /// </summary>
+        private void SignInToMainMenu()
+        {
+            host.WaitForScene("eldelin_intro");
+            host.Press(Buttons.A);
+            host.WaitForScene("LogoScene");
+            host.Press(Buttons.A);
+            host.WaitForScene("SelectController");
+            host.Press(Buttons.Start);
+            if (Gamer.SignedInGamers[PlayerIndex.One] == null)
+            {
+                Assert.IsType<SelectControllerScene>(host.Scene);
+                host.Invoke(() => SignedInGamer.SignIn(PlayerIndex.One));
+            }
+            host.WaitForScene("MainMenu");
+            Assert.NotNull(Engine.XboxGamer);
+        }
+
+        [Fact]
+        public void FinishedLevelIsSavedAndANewStartLoadsItBack()
+        {
+            SignInToMainMenu();
+            Assert.True(File.Exists(ProfileFile));
+
+            host.Invoke(() => Engine.PlayerProfile.Levels[0].HasStar = true);
+            host.StartLevel(0);
+            host.Invoke(() => host.Play.PlayerShip.Position = host.Play.Level.Model.Map.FinishPoint.Center);
+            host.RunUntil(() => host.Play.State == PlayScene.PlaySceneState.Complete);
+            host.Press(Buttons.DPadUp);
+            host.Press(Buttons.A);
+            host.RunUntil(() => host.Scene is PlayScene && host.Play.LevelProfile.Title == "Level 2");
+            Assert.Contains("Level 1,NewLevels/Level01,1,1,", File.ReadAllText(ProfileFile));
+
+            host.Restart();
+            Assert.False(Engine.PlayerProfile.Levels[0].IsComplete);
+            SignInToMainMenu();
+            Assert.True(Engine.PlayerProfile.Levels[0].IsComplete);
+            Assert.Equal(1, Engine.PlayerProfile.Stars);
+        }
+
+        [Fact]
+        public void FailedSaveShowsTheErrorScene()
+        {
+            SignInToMainMenu();
+            // The device goes away: its folder is now a plain file.
+            Directory.Delete(storage, true);
+            File.WriteAllText(storage, "");
+
+            // Options, Audio, "< Back" saves the settings.
+            host.Press(Buttons.DPadDown);
+            host.Press(Buttons.A);
+            host.Press(Buttons.A);
+            host.Press(Buttons.DPadDown);
+            host.Press(Buttons.DPadDown);
+            host.Press(Buttons.A);
+            host.WaitForScene("SelectController");
+            Assert.False(Engine.PlayerProfile.IsSaved);
+        }
+
+        [Fact]
+        public void NewGameRunsTheMontageIntoPlay()
+        {
+            SignInToMainMenu();
+            host.Press(Buttons.A);
+            host.RunUntil(() => host.Scene is MontageScene);
+            host.RunUntil(() => host.Scene is PlayScene && host.Play.State == PlayScene.PlaySceneState.Playing, 3000);
+            Assert.Equal("Level 1", host.Play.LevelProfile.Title);
+        }
+
+        [Fact]
+        public void FinishingTheLastLevelShowsTheEnding()
+        {
+            SignInToMainMenu();
+            host.Invoke(() =>
+            {
+                for (int i = 0; i < 29; i++)
+                    Engine.PlayerProfile.Levels[i].IsComplete = true;
+            });
+            host.StartLevel(29);
+            host.Invoke(() => host.Play.PlayerShip.Position = host.Play.Level.Model.Map.FinishPoint.Center);
+            host.RunUntil(() => host.Play.State == PlayScene.PlaySceneState.Complete);
+            host.Press(Buttons.DPadUp);
+            host.Press(Buttons.A);
+            host.RunUntil(() => host.Scene is EndGameScene);
+        }
+    }
+}
