@@ -102,11 +102,7 @@ namespace Obvofen.Tests
                 for (int i = 0; i < 4; i++)
                     Engine.PlayerProfile.Levels[i].IsComplete = true;
             });
-            host.StartLevel(4);
-            host.Invoke(() => host.Play.PlayerShip.Position = host.Play.Level.Model.Map.FinishPoint.Center);
-            host.RunUntil(() => host.Play.State == PlayScene.PlaySceneState.Complete);
-            host.Press(Buttons.DPadUp);
-            host.Press(Buttons.A);
+            host.FinishLevel(4);
             host.RunUntil(() => host.Scene is EndDemoScene);
         }
     }

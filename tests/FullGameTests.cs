@@ -71,11 +71,7 @@ namespace Obvofen.Tests
             Assert.True(File.Exists(ProfileFile));
 
             host.Invoke(() => Engine.PlayerProfile.Levels[0].HasStar = true);
-            host.StartLevel(0);
-            host.Invoke(() => host.Play.PlayerShip.Position = host.Play.Level.Model.Map.FinishPoint.Center);
-            host.RunUntil(() => host.Play.State == PlayScene.PlaySceneState.Complete);
-            host.Press(Buttons.DPadUp);
-            host.Press(Buttons.A);
+            host.FinishLevel(0);
             host.RunUntil(() => host.Scene is PlayScene && host.Play.LevelProfile.Title == "Level 2");
             Assert.Contains("Level 1,NewLevels/Level01,1,1,", File.ReadAllText(ProfileFile));
 
@@ -124,11 +120,7 @@ namespace Obvofen.Tests
                 for (int i = 0; i < 29; i++)
                     Engine.PlayerProfile.Levels[i].IsComplete = true;
             });
-            host.StartLevel(29);
-            host.Invoke(() => host.Play.PlayerShip.Position = host.Play.Level.Model.Map.FinishPoint.Center);
-            host.RunUntil(() => host.Play.State == PlayScene.PlaySceneState.Complete);
-            host.Press(Buttons.DPadUp);
-            host.Press(Buttons.A);
+            host.FinishLevel(29);
             host.RunUntil(() => host.Scene is EndGameScene);
         }
     }

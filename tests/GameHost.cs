@@ -212,6 +212,19 @@ namespace Obvofen.Tests
             RunUntil(() => Engine.Scenes.CurrentScene is PlayScene && Play.State == PlayScene.PlaySceneState.Playing);
         }
 
+        /// <summary>
+        /// Plays a level to its end: the ship is put on the finish, and "Next Level >" is
+        /// chosen on the stage complete panel.
+        /// </summary>
+        public void FinishLevel(int index)
+        {
+            StartLevel(index);
+            Invoke(() => Play.PlayerShip.Position = Play.Level.Model.Map.FinishPoint.Center);
+            RunUntil(() => Play.State == PlayScene.PlaySceneState.Complete);
+            Press(Buttons.DPadUp);
+            Press(Buttons.A);
+        }
+
         public void Dispose()
         {
             Invoke(() => Game.Dispose());
