@@ -102,6 +102,14 @@ namespace Obvofen.Tests
         }
 
         [Fact]
+        public void SigningOutReturnsToTheControllerScene()
+        {
+            SignInToMainMenu();
+            host.Invoke(() => SignedInGamer.SignOut(PlayerIndex.One));
+            host.WaitForScene("SelectController");
+        }
+
+        [Fact]
         public void NewGameRunsTheMontageIntoPlay()
         {
             SignInToMainMenu();
