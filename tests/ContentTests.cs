@@ -32,7 +32,7 @@ namespace Obvofen.Tests
         /// <summary>
         /// Draws into a small render target and returns its pixels.
         /// </summary>
-        private static Color[] Render(Action draw)
+        internal static Color[] Render(Action draw)
         {
             var device = Engine.Device;
             using (var target = new RenderTarget2D(device, 32, 32, false, SurfaceFormat.Color, DepthFormat.None))

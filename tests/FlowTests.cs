@@ -82,6 +82,21 @@ namespace Obvofen.Tests
         }
 
         [Fact]
+        public void ATrackThatIsNotLoadedPlaysNothingAndLeavesTheScenesRunning()
+        {
+            host.StartToMainMenu();
+            host.Invoke(() =>
+            {
+                using (var scene = new ControlSetupScene())
+                {
+                    scene.MusicTracks.Add("Not_A_Track");
+                    Engine.Music.LoadScene(scene);
+                }
+                Assert.False(Engine.Music.WaitingForPlay);
+            });
+        }
+
+        [Fact]
         public void BuyGameInTrialBuysNothingAndReturnsToTheMenu()
         {
             host.StartToMainMenu();

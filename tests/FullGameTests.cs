@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Obvofen.Core;
+using Obvofen.Core.Factories.Elements;
 using Obvofen.Core.Factories.Scenes;
 using Xunit;
 
@@ -82,13 +84,24 @@ namespace Obvofen.Tests
             Assert.Equal(1, Engine.PlayerProfile.Stars);
         }
 
-        [Fact]
-        public void FailedSaveShowsTheErrorScene()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void FailedSaveShowsTheErrorScene(bool profileIsAFolder)
         {
             SignInToMainMenu();
-            // The device goes away: its folder is now a plain file.
-            Directory.Delete(storage, true);
-            File.WriteAllText(storage, "");
+            if (profileIsAFolder)
+            {
+                // No stream opens the profile: its file is now a folder.
+                File.Delete(ProfileFile);
+                Directory.CreateDirectory(ProfileFile);
+            }
+            else
+            {
+                // The device goes away: its folder is now a plain file.
+                Directory.Delete(storage, true);
+                File.WriteAllText(storage, "");
+            }
 
             // Options, Audio, "< Back" saves the settings.
             host.Press(Buttons.DPadDown);
@@ -107,6 +120,16 @@ namespace Obvofen.Tests
             SignInToMainMenu();
             host.Invoke(() => SignedInGamer.SignOut(PlayerIndex.One));
             host.WaitForScene("SelectController");
+
+            // Signed in again before Start, the gamer moves straight on.
+            host.Invoke(() => SignedInGamer.SignIn(PlayerIndex.One));
+            host.Press(Buttons.Start);
+            host.WaitForScene("MainMenu");
+            host.Invoke(() => SignedInGamer.SignOut(PlayerIndex.One));
+            host.WaitForScene("SelectController");
+            // A sign-in that no controller scene asked for leaves the game's gamer as it was.
+            var gamer = host.Invoke(() => SignedInGamer.SignIn(PlayerIndex.One));
+            Assert.NotSame(gamer, Engine.XboxGamer);
         }
 
         [Fact]
@@ -129,7 +152,19 @@ namespace Obvofen.Tests
                     Engine.PlayerProfile.Levels[i].IsComplete = true;
             });
             host.FinishLevel(29);
-            host.RunUntil(() => host.Scene is EndGameScene);
+            host.RunUntil(() => host.Scene is EndGameScene && !Engine.Music.WaitingForPlay);
+
+            // Played on past 205 s, the narration, faded before the credits, stays hidden.
+            host.Invoke(() =>
+            {
+                var ending = (EndGameScene)host.Scene;
+                var narration = ending.UI.Children.OfType<TypeWriterElement>().Single();
+                var second = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1));
+                for (int i = 0; i < 208; i++)
+                    ending.Update(second);
+                Assert.Same(ending, host.Scene);
+                Assert.Equal(0f, narration.Opacity);
+            });
         }
     }
 }

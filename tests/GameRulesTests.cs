@@ -1,7 +1,11 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Obvofen.Core;
 using Obvofen.Core.Factories.Projectiles;
+using Obvofen.Core.Factories.Scenes;
+using Obvofen.Core.Helpers;
 using TalreNo;
 using Xunit;
 
@@ -72,6 +76,50 @@ namespace Obvofen.Tests
             finally
             {
                 File.Delete(path);
+            }
+        }
+    
+
+        [Fact]
+        public void ARayHitsADiagonalWallOnlyWhereItCrossesTheSegment()
+        {
+            var v0 = new Vector3(0, 0, 0);
+            var v1 = new Vector3(4, 0, 4);
+            var wall = new BoundingLine(ref v0, ref v1);
+
+            var across = new Ray(new Vector3(0, 0, 3), Vector3.Right);
+            Assert.True(wall.Intersects(ref across, 10));
+            // Short of the crossing at x = 3.
+            Assert.False(wall.Intersects(ref across, 2));
+            // Through a corner of the wall's box, beside the wall itself.
+            var beside = new Ray(new Vector3(-1, 0, 3), new Vector3(1, 0, 0.5f));
+            Assert.False(wall.Intersects(ref beside, 10));
+        }
+
+        [Fact]
+        public void NumericOptionStepsThroughEveryValueFromItsMinimum()
+        {
+            var option = new MainMenuOption("Level", null, 5, 10);
+            Assert.True(option.SetCurrentValue(6));
+            Assert.Equal(6, option.GetValue<int>());
+            option.PreviousValue();
+            Assert.Equal("5", option.GetValue());
+            option.ValueIndex = 99;
+            Assert.Equal("10", option.GetValue());
+        }
+
+        [Fact]
+        public void VectorsParseWithAPointWhateverTheCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal(new Vector2(1.5f, 2), XnaHelper.ParseVector2("1.5,2"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
     }

@@ -93,11 +93,56 @@ namespace Obvofen.Tests
                     host.Play.PlayerShip.RotationY = 0;
                     host.Pad.SetSticks(Vector2.Zero, Vector2.Zero, 0, 1);
                     host.Frames(30);
+                    Assert.False(weapon.ShootIsUp);
                     host.Pad.Release();
                 });
                 host.RunUntil(() => devil.Health < 100 || devil.IsFrozen, 400);
                 Assert.True(weapon is PlayerWaverCharger ? devil.IsFrozen : devil.Health < 100, weapon.Name);
             }
+        }
+
+        [Fact]
+        public void AWeaponPickupInALevelWithNoBossGivesItsWeapon()
+        {
+            host.StartLevel(0);
+            host.Invoke(() => host.Play.Level.Model.Map.AddPickup(new ObvofenMapPickup(new Vector3(6, 0, -4), ObvofenMapPickupType.PulseAmmo)));
+            host.FlyTo(6, -4);
+            Assert.IsType<PlayerRapidPulveriser>(host.Invoke(() => host.Play.PlayerShip.Weapons.SelectedWeapon));
+        }
+
+        [Fact]
+        public void AProxyMineGoesOffByItselfAfterTwentySeconds()
+        {
+            host.StartLevel(0);
+            host.Invoke(() =>
+            {
+                // Dropped three units ahead of the ship, clear of walls and enemies.
+                var pool = host.Play.Projectiles;
+                var position = host.Play.PlayerShip.Position + Vector3.Forward * 3;
+                pool.Shoot(ProjectileType.PlayerProxy, ref position, Vector3.Forward, 0);
+                int slot = Array.FindIndex(pool.Slots, s => s.Activated && s.GroupID == ProjectileType.PlayerProxy);
+                var second = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1));
+                for (int i = 0; i < 20; i++)
+                    pool.Update(second);
+                Assert.True(pool.Slots[slot].Activated);
+                pool.Update(second);
+                Assert.False(pool.Slots[slot].Activated);
+            });
+        }
+
+        [Fact]
+        public void AnEnemyShotThatReachesTheShipHurtsIt()
+        {
+            host.StartLevel(0);
+            var health = host.Invoke(() =>
+            {
+                var ship = host.Play.PlayerShip;
+                var origin = ship.Position + Vector3.Forward * 0.3f;
+                host.Play.Projectiles.Shoot(ProjectileType.EnemyProjectile, ref origin, Vector3.Backward, 0);
+                host.Frames(2);
+                return ship.Health;
+            });
+            Assert.True(health < 100, "health " + health);
         }
 
         [Fact]

@@ -109,14 +109,14 @@ namespace Obvofen.Core
 
             float rayPosX = ray.Position.X;
             float rayPosZ = ray.Position.Z;
-            // These hold a second point one direction step from the start, not a direction, so
-            // every line gets two points.
-            float rayDirX = rayPosX + ray.Direction.X;
-            float rayDirZ = rayPosZ + ray.Direction.Z;
+            // These hold the end point of each segment, not a direction: the ray reaches maxDist
+            // steps of its direction, the line its own length.
+            float rayDirX = rayPosX + ray.Direction.X * maxDist;
+            float rayDirZ = rayPosZ + ray.Direction.Z * maxDist;
             float lineRayPosX = this.Ray.Position.X;
             float lineRayPosZ = this.Ray.Position.Z;
-            float lineRayDirX = lineRayPosX + this.Ray.Direction.X;
-            float lineRayDirZ = lineRayPosZ + this.Ray.Direction.Z;
+            float lineRayDirX = lineRayPosX + this.Ray.Direction.X * this.RayLength;
+            float lineRayDirZ = lineRayPosZ + this.Ray.Direction.Z * this.RayLength;
 
             return LineToLineIntersection(rayPosX, rayPosZ, rayDirX, rayDirZ, lineRayPosX, lineRayPosZ, lineRayDirX, lineRayDirZ);
         }
@@ -155,16 +155,18 @@ namespace Obvofen.Core
         {
             var intersects = false;
 
-            // Compares slopes and then the cross determinant, so the result only says the infinite
-            // lines are not parallel, never where they cross. A vertical line divides by zero,
-            // giving infinity or NaN.
+            // Compares slopes and then the cross determinant, so parallel lines never intersect;
+            // otherwise the crossing point must lie within both segments (t and u in 0..1). A
+            // vertical line divides by zero in the slope test, giving infinity or NaN.
             if ((y2_ - y1_) / (x2_ - x1_) != (y4_ - y3_) / (x4_ - x3_))
             {
                 var d = ((x2_ - x1_) * (y4_ - y3_)) - ((y2_ - y1_) * (x4_ - x3_));
 
                 if (d != 0)
                 {
-                    intersects = true;
+                    var t = (((x3_ - x1_) * (y4_ - y3_)) - ((y3_ - y1_) * (x4_ - x3_))) / d;
+                    var u = (((x3_ - x1_) * (y2_ - y1_)) - ((y3_ - y1_) * (x2_ - x1_))) / d;
+                    intersects = t >= 0 && t <= 1 && u >= 0 && u <= 1;
                 }
             }
 

@@ -25,7 +25,7 @@ namespace Obvofen.Core {
 		private Vector3 _Scale = Vector3.One;
 
 		internal Matrix _World = Matrix.Identity;
-		private float lastScale = 1f;
+		private Vector3 lastScale = Vector3.One;
 		private float lastRotationY = 0f;
 		private Vector3 lastPosition = Vector3.Zero;
 		private float lastRotationYradians;
@@ -36,12 +36,11 @@ namespace Obvofen.Core {
 
 		public Matrix World {
 			get {
-				// Rotation and scale are rebuilt only when RotationY or Scale.X changed; a change
-				// in Scale.Z alone is not detected.
-				if (this.lastRotationY != this.RotationY || this.lastScale != Scale.X) {
+				// Rotation and scale are rebuilt only when RotationY or Scale changed.
+				if (this.lastRotationY != this.RotationY || this.lastScale != Scale) {
 					this.lastRotationY = RotationY;
 					this.lastRotationYradians = MathHelper.ToRadians(this.RotationY);
-					this.lastScale = Scale.X;
+					this.lastScale = Scale;
 					_World = Matrix.CreateRotationY(lastRotationYradians) * Matrix.CreateScale(Scale);
 				}
 				// Translation is refreshed separately, so moving the entity never rebuilds

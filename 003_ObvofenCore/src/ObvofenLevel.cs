@@ -287,10 +287,9 @@ namespace Obvofen.Core
                         // IS LOCKED AND IS WARHEAD DOOR
                         if (door.DoorState == ObvofenMapDoorState.Locked && door.Name == "Door.WarHead")
                         {
-                            // Every level profile with a star counts. Exactly 30 is needed, so a
-                            // count above 30 is also refused.
+                            // Every level profile with a star counts. At least 30 are needed.
                             var collectedStars = Engine.PlayerProfile.Levels.Count(t => t.HasStar);
-                            if (collectedStars == 30)
+                            if (collectedStars >= 30)
                             {
                                 door.DoorState = ObvofenMapDoorState.Closed;
                                 Owner.Messages.Show("30 Stars Collected, Access Granted", TimeSpan.FromSeconds(3), Color.Green);

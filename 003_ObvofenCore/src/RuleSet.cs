@@ -65,8 +65,8 @@ namespace Obvofen.Core
                 Owner.Sounds.Play(STR_END_LEVEL);
 
                 var time = Owner.SceneTime;
-                // Only minutes and seconds are shown, so hours are dropped from the label.
-                var timestring1 = time.Minutes.ToString().PadLeft(2, '0');
+                // Whole minutes and seconds are shown, so an hour counts as 60 minutes.
+                var timestring1 = ((int)time.TotalMinutes).ToString().PadLeft(2, '0');
                 var timestring2 = time.Seconds.ToString().PadLeft(2, '0');
                 Owner.LabelTimeTaken.Text = timestring1 + ":" + timestring2;
 
@@ -91,7 +91,7 @@ namespace Obvofen.Core
             if (!IsComplete)
             {
                 var time = Owner.SceneTime;
-                var timestring1 = time.Minutes.ToString().PadLeft(2, '0');
+                var timestring1 = ((int)time.TotalMinutes).ToString().PadLeft(2, '0');
                 var timestring2 = time.Seconds.ToString().PadLeft(2, '0');
                 Owner.LabelTimeTaken.Text = timestring1 + ":" + timestring2;
 

@@ -167,7 +167,7 @@ namespace Obvofen.Core
             Matrix resolutionMatrix = Matrix.CreateScale(resolutionScaleX, resolutionScaleY, 1);
 
             //Determine which sampler state should be used.
-            SamplerState samplerState = SamplerState.AnisotropicClamp;
+            SamplerState samplerState = NearestNeighbour ? SamplerState.PointClamp : SamplerState.AnisotropicClamp;
 
             //Start the SpriteBatch.
             SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, samplerState, DepthStencilState.Default, RasterizerState.CullNone, null, resolutionMatrix);

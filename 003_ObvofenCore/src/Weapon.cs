@@ -38,8 +38,8 @@ namespace Obvofen.Core {
 			get {
 				return (
 					Engine.Input.IsUp(Buttons.LeftTrigger)
-					|| Engine.Input.LeftTrigger == 0f
-					|| Engine.Input.RightTrigger == 0f
+					&& Engine.Input.LeftTrigger == 0f
+					&& Engine.Input.RightTrigger == 0f
 					);
 			}
 		}

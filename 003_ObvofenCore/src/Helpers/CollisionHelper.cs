@@ -45,8 +45,8 @@ namespace Obvofen.Core.Helpers
             var p2 = new Vector2(vertex2.X, vertex2.Z);
 
             var rayStart = new Vector2(ray.Position.X, ray.Position.Z);
-            // The end point is taken opposite to the ray direction, one unit long.
-            var rayEnd = rayStart - new Vector2(ray.Direction.X, ray.Direction.Z);
+            // The end point is taken along the ray direction, one unit long.
+            var rayEnd = rayStart + new Vector2(ray.Direction.X, ray.Direction.Z);
 
             var denom = (rayEnd.X - rayStart.X) * (p1.Y - rayStart.Y) - (rayEnd.Y - rayStart.Y) * (p1.X - rayStart.X);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 
 namespace Obvofen.Core.Helpers
@@ -7,11 +8,11 @@ namespace Obvofen.Core.Helpers
     {
         public static Vector2 ParseVector2(string value)
         {
-            // Expects comma-separated floats, such as "1,2"; too few parts throws
-            // IndexOutOfRangeException, and Single.Parse uses the current culture.
+            // Expects comma-separated floats with a point for decimals, such as "1.5,2", whatever
+            // the current culture; too few parts throws IndexOutOfRangeException.
             String[] split = value.Split(new Char[] { ',' });
-            Single x = Single.Parse(split[0]);
-            Single y = Single.Parse(split[1]);
+            Single x = Single.Parse(split[0], CultureInfo.InvariantCulture);
+            Single y = Single.Parse(split[1], CultureInfo.InvariantCulture);
 
             return new Vector2(x, y);
         }
@@ -19,9 +20,9 @@ namespace Obvofen.Core.Helpers
         public static Vector3 ParseVector3(string value)
         {
             String[] split = value.Split(new Char[] { ',' });
-            Single x = Single.Parse(split[0]);
-            Single y = Single.Parse(split[1]);
-            Single z = Single.Parse(split[2]);
+            Single x = Single.Parse(split[0], CultureInfo.InvariantCulture);
+            Single y = Single.Parse(split[1], CultureInfo.InvariantCulture);
+            Single z = Single.Parse(split[2], CultureInfo.InvariantCulture);
 
             return new Vector3(x, y, z);
         }
@@ -29,10 +30,10 @@ namespace Obvofen.Core.Helpers
         public static Vector4 ParseVector4(string value)
         {
             String[] split = value.Split(new Char[] { ',' });
-            Single x = Single.Parse(split[0]);
-            Single y = Single.Parse(split[1]);
-            Single z = Single.Parse(split[2]);
-            Single w  = Single.Parse(split[3]);
+            Single x = Single.Parse(split[0], CultureInfo.InvariantCulture);
+            Single y = Single.Parse(split[1], CultureInfo.InvariantCulture);
+            Single z = Single.Parse(split[2], CultureInfo.InvariantCulture);
+            Single w  = Single.Parse(split[3], CultureInfo.InvariantCulture);
 
             return new Vector4(x, y, z, w);
         }

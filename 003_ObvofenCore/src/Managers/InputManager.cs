@@ -91,19 +91,18 @@ namespace Obvofen.Core.Managers {
 		}
 
 		public bool IsDown(ThumbID thumb, ThumbDirection direction) {
-			// Uses last frame's stick position, not the current one.
-			var lastState = thumb == ThumbID.Left ? LastPadState.ThumbSticks.Left : LastPadState.ThumbSticks.Right;
+			// Uses this frame's stick position.
 			var currentState = thumb == ThumbID.Left ? CurrentPadState.ThumbSticks.Left : CurrentPadState.ThumbSticks.Right;
 
 			switch (direction) {
 				case ThumbDirection.Left:
-					return lastState.X < 0f;
+					return currentState.X < 0f;
 				case ThumbDirection.Right:
-					return lastState.X > 0f;
+					return currentState.X > 0f;
 				case ThumbDirection.Down:
-					return lastState.Y < 0f;
+					return currentState.Y < 0f;
 				case ThumbDirection.Up:
-					return lastState.Y > 0f;
+					return currentState.Y > 0f;
 				default:
 					return false;
 			}

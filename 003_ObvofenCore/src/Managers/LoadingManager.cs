@@ -86,6 +86,7 @@ namespace Obvofen.Core.Managers
         public void Unload()
         {
             Ui.Unload();
+            Content.Unload();
         }
 
         internal void SetModel(string modelAsset)

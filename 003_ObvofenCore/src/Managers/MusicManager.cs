@@ -169,9 +169,11 @@ namespace Obvofen.Core.Managers
             if (CurrentSong == songName && !IsStopped)
                 return;
 
-            // Falls back to a lookup with a backslash path; if neither lookup matches, song is
-            // null.
+            // Falls back to a lookup with a backslash path; if neither lookup matches, nothing is
+            // played.
             Song song = (this[songName] != null) ? this[songName] : this["Audio\\Music\\" + songName];
+            if (song == null)
+                return;
             CurrentSong = songName;
 
             // Until MediaPlayer reports Playing, Update must not read the still-Stopped state as
@@ -194,10 +196,9 @@ namespace Obvofen.Core.Managers
             {
                 return;
             }
-            // The index may reach Count, which plays nothing; the next call wraps it to 0. With 3
-            // tracks the sequence is 1, 2, 3 (silent), 0.
+            // The index wraps to 0 once it reaches Count. With 3 tracks the sequence is 1, 2, 0.
             CurrentScene.MusicTrackIndex++;
-            if (CurrentScene.MusicTrackIndex > CurrentScene.MusicTracks.Count)
+            if (CurrentScene.MusicTrackIndex >= CurrentScene.MusicTracks.Count)
             {
                 CurrentScene.MusicTrackIndex = 0;
             }

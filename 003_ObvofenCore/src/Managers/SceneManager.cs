@@ -140,8 +140,9 @@ namespace Obvofen.Core.Managers
 
         public void RemoveAt(Int32 index)
         {
+            // Like Remove, this unloads and disposes the scene.
             this._Items[index].UnloadContent();
-            // Unlike Remove, this unloads the scene but does not dispose it.
+            this._Items[index].Dispose();
             this._Items.RemoveAt(index);
         }
 

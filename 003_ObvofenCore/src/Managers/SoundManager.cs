@@ -101,10 +101,14 @@ namespace Obvofen.Core.Managers
             if (instanceBin == null)
                 instanceBin = new List<SoundEffectInstanceEx>();
 
-            // Walks backwards so removing finished instances does not skip entries.
+            // Walks backwards so removing finished instances does not skip entries; each one is
+            // disposed as it is removed.
             for (int i = instanceBin.Count - 1; i >= 0; i--)
                 if (instanceBin[i].Instance.State == SoundState.Stopped)
+                {
+                    instanceBin[i].Instance.Dispose();
                     instanceBin.Remove(instanceBin[i]);
+                }
         }
     }
 }

@@ -150,13 +150,7 @@ namespace Obvofen.Core.Managers
                 CurrentTask.Complete = true;
                 CurrentTask.FailReason = e.Message;
                 CurrentTask.AllowExit = true;
-
-                // This path reports once here and again from CarryOutTask, so a callback can see
-                // the same failed task twice.
-                if (OnComplete != null)
-                {
-                    OnComplete(CurrentTask);
-                }
+                // CarryOutTask makes the single report.
             }
         }
 
@@ -167,12 +161,12 @@ namespace Obvofen.Core.Managers
             CurrentTask.Context = Engine.PlayerProfile;
             OnComplete = callback;
 
-            // With both device and container open the save runs at once, but execution carries on
-            // and the checks below still run.
+            // With both device and container open the save runs at once, and nothing is queued.
             if (Device != null && Container != null)
             {
                 //complete task now
                 CarryOutTask();
+                return;
             }
 
             // A known device only needs its container reopened; the return skips the selector.
@@ -209,13 +203,13 @@ namespace Obvofen.Core.Managers
                 CurrentTask.Success = true;
                 CurrentTask.Complete = true;
             }
-            catch (IOException e)
+            catch (Exception e)
             {
+                // Any failure, IO or not, is reported once by CarryOutTask, which also releases
+                // the container.
                 CurrentTask.Success = false;
                 CurrentTask.Complete = true;
                 CurrentTask.FailReason = e.Message;
-
-                if (OnComplete != null) { OnComplete(CurrentTask); }
             }
         }
 

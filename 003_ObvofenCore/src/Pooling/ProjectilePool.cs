@@ -337,9 +337,9 @@ namespace Obvofen.Core.Pooling
 				(short)ProjectileType.PlayerProxy, "PlayerProxy", 200, Originator.Player, 0.0f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
-					slot.LifetimeInMilliseconds += gameTime.ElapsedGameTime.TotalMilliseconds;
-					// The mine cannot go off for its first 3000 ms. After that it detonates on
-					// contact within radius 2, or on its own once its lifetime passes 20000 ms.
+					// Update has already added this frame to the lifetime. The mine cannot go off
+					// for its first 3000 ms. After that it detonates on contact within radius 2,
+					// or on its own once its lifetime passes 20000 ms.
 					if (slot.LifetimeInMilliseconds > 3000)
 					{
 						if (slot.TestCollisionProxy(ref scene, group, 2) || slot.LifetimeInMilliseconds > 20000)
@@ -803,8 +803,8 @@ namespace Obvofen.Core.Pooling
 
 				else
 				{
-					// The player is hit only when the result is Intersects.
-					if (Sphere.Contains(scene.PlayerShip.Position) == ContainmentType.Intersects)
+					// The player is hit when its position lies inside or on the sphere.
+					if (Sphere.Contains(scene.PlayerShip.Position) != ContainmentType.Disjoint)
 					{
 						scene.Sounds.Play(STR_EXPLOSION, 0.5f);
 						scene.PlayerShip.TakeDamage(group.Damage, DamageSource.Enemy);
@@ -932,7 +932,7 @@ namespace Obvofen.Core.Pooling
 				}
 				else
 				{
-					if (Sphere.Contains(scene.PlayerShip.Position) == ContainmentType.Intersects)
+					if (Sphere.Contains(scene.PlayerShip.Position) != ContainmentType.Disjoint)
 					{
 						scene.Sounds.Play(STR_EXPLOSION, 0.5f);
 						scene.PlayerShip.TakeDamage(group.Damage, DamageSource.Enemy);
@@ -1173,7 +1173,7 @@ namespace Obvofen.Core.Pooling
 				}
 				else
 				{
-					if (Sphere.Contains(scene.PlayerShip.Position) == ContainmentType.Intersects)
+					if (Sphere.Contains(scene.PlayerShip.Position) != ContainmentType.Disjoint)
 					{
 						scene.Sounds.Play(STR_EXPLOSION, 0.5f);
 						scene.PlayerShip.TakeDamage(group.Damage, DamageSource.Enemy);

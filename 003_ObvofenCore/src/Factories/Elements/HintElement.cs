@@ -67,7 +67,8 @@ namespace Obvofen.Core.Factories.Elements
             : base(parent)
         {
             Text = text;
-            // Only A, B, X and Y load an icon; any other button leaves Texture unset.
+            // Only A, B, X and Y load an icon; any other button leaves Texture unset, and only the
+            // text is drawn.
             switch (button)
             {
                 case Buttons.A:
@@ -115,16 +116,17 @@ namespace Obvofen.Core.Factories.Elements
                 return;
             // Parent opacity is multiplied in, so fading a container fades the icon and its text
             // together.
-            root.SpriteBatch.Draw(Texture, Bounds, Color.White * MultipliedOpacity);
+            if (Texture != null)
+                root.SpriteBatch.Draw(Texture, Bounds, Color.White * MultipliedOpacity);
             root.SpriteBatch.DrawString(Font, Text, TextPos, Color.White * MultipliedOpacity);
         }
 
         public override void Unload()
         {
             base.Unload();
-            // Runs after base.Unload so the element is released before the texture it draws is
-            // disposed.
-            Texture.Dispose();
+            // The texture belongs to the root's ContentManager and may be drawn by other elements,
+            // so it is let go of here, not disposed.
+            Texture = null;
         }
         #endregion
     }

@@ -47,7 +47,7 @@ namespace Obvofen.Core.Factories.Elements {
 			pos -= offset;
 			if (DropShadow) {
 				var moeKe = pos + new Vector2(DropShadowOffset, DropShadowOffset);
-				root.SpriteBatch.DrawString(Font[FontSize], subStr, moeKe, DropShadowColor * Opacity * DropShadowOpacity);
+				root.SpriteBatch.DrawString(Font[FontSize], subStr.Replace("\0",""), moeKe, DropShadowColor * Opacity * DropShadowOpacity);
 			}
 			root.SpriteBatch.DrawString(Font[FontSize], subStr.Replace("\0",""), pos, FontColor * Opacity);
 		}

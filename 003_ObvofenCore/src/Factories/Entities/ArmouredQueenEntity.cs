@@ -180,7 +180,7 @@ namespace Obvofen.Core.Factories.Entities
             Owner.Explode(3, ref this.Position, 10f);
             Owner.Explode(3, ref this.Position, 15f);
 
-            Owner.Messages.Show("Boss Defeated: DeathTank", TimeSpan.FromSeconds(3));
+            Owner.Messages.Show("Boss Defeated: Armoured Queen", TimeSpan.FromSeconds(3));
             Owner.Level.Model.Map["Door.UnkeyedExit"].DoorState = TalreNo.ObvofenMapDoorState.Open;
         }
 

@@ -118,13 +118,13 @@ namespace Obvofen.Core.Factories.Entities
 
         void UpdateMovement()
         {
-            // A move lasts about 17 frames at 0.06 per frame. Once movementFract reaches 1, a new
-            // target is chosen from the current position.
+            // A move lasts about 17 frames at 0.06 per frame and ends on its target. Once
+            // movementFract reaches 1, a new target is chosen from the current position.
             if (movementFract >= 1f)
                 NextDirection();
 
-            Position = Vector3.Lerp(lastPos, nextPos, movementFract);
             movementFract += 0.06f;
+            Position = Vector3.Lerp(lastPos, nextPos, MathHelper.Min(movementFract, 1f));
         }
 
         void NextDirection()

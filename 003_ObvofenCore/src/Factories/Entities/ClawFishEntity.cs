@@ -170,6 +170,7 @@ namespace Obvofen.Core.Factories.Entities
 
         private bool CanMove(ref Vector3 nextPos, float radius, float maxDist)
         {
+            sphere.Center = Position;
             // If nextPos equals Position, Normalize yields NaN components.
             var direction = Vector3.Normalize(nextPos - Position);
             var canMove1 = !Owner.Level.TestCollision( ref Position, direction, radius, maxDist, false, true);
@@ -180,8 +181,7 @@ namespace Obvofen.Core.Factories.Entities
             return output;
         }
         /// <summary>
-        /// Sets the sphere around the tested position before checking, and also leaves it there for
-        /// the other overload.
+        /// Sets the sphere around the tested position before checking.
         /// </summary>
         private bool CanMove(ref Vector3 position, Direction direction, float radius, float maxDist)
         {

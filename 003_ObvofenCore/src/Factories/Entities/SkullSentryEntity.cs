@@ -265,6 +265,7 @@ namespace Obvofen.Core.Factories.Entities
                 case SkullSentryState.aDisabled:
                     if (DistanceFromPlayer < 15)
                     {
+                        StateTime = TimeSpan.Zero;
                         State = SkullSentryState.fReapears;
                     }
                     else

@@ -35,15 +35,14 @@ namespace Obvofen.Core.Factories.Entities
 
             if (IsFrozen) return;
 
-            // This adds 4 per frame in the same unit as CreateRotationY (radians), so the speed
-            // depends on frame rate.
+            // This adds 4 degrees per frame, so the speed depends on frame rate.
             this.RotationY += 4f;
         }
 
         public override void Draw(GameTime gameTime)
         {
             Matrix matrix =
-                Matrix.CreateRotationY(RotationY) *
+                Matrix.CreateRotationY(MathHelper.ToRadians(RotationY)) *
                 Matrix.CreateTranslation(this.Position);
 
 			Model.Draw(ref matrix, ref Owner.Camera);

@@ -57,7 +57,7 @@ namespace Obvofen.Core.Factories.Scenes
 
         private float CreditsOpacity;
         
-        private int creditLineIndex;
+        private int creditLineIndex = -1;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="EndGameScene"/> class.
@@ -200,9 +200,9 @@ namespace Obvofen.Core.Factories.Scenes
                         {
                             CreditsOpacity -= 0.005f;
                         }
-                        // From here on the narration text follows the credits opacity and fades
-                        // out with it.
-                        typer.Opacity = CreditsOpacity;
+                        // From here on the narration text fades out with the credits, and stays
+                        // hidden if it has already faded.
+                        typer.Opacity = MathHelper.Min(typer.Opacity, CreditsOpacity);
                     }
                     else
                     {
@@ -269,8 +269,8 @@ namespace Obvofen.Core.Factories.Scenes
                 return;
             }
 
-            // The index is incremented before the first Show, so the opening line at index 0 first
-            // appears only after a full wrap; the first credit shown is index 1.
+            // The index is incremented before each Show and starts at -1, so the opening line at
+            // index 0 is the first credit shown.
             creditLineIndex++;
 
             if (creditLineIndex == 7)

@@ -33,7 +33,7 @@ namespace Obvofen.Core.Factories.Scenes
         public int ValueIndex
         {
             get { return _valueIndex; }
-            // Clamps into _min.._max. Callers set ValueIndex to indices into Values.
+            // Clamps into _min.._max, the index range. Callers set ValueIndex to indices into Values.
             set { _valueIndex = (int)MathHelper.Clamp(value, _min, _max); }
         }
         /// <summary>
@@ -117,8 +117,8 @@ namespace Obvofen.Core.Factories.Scenes
             }
             Values = values.ToArray();
             this.ValueIndex = 0;
-            this._min = minValue;
-            this._max = maxValue + 1;
+            this._min = 0;
+            this._max = this.Values.Length - 1;
             this.Incriment = 1;
             this.Clamp = true;
             this.Postfix = "";

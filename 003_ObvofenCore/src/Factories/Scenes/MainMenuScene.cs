@@ -288,7 +288,9 @@ namespace Obvofen.Core.Factories.Scenes
 
             }, "Go back to the previous menu.");
 
-            // add static hint texts
+            // add static hint texts, in place of those of an earlier build
+            UI.Children.Remove(this.HintA);
+            UI.Children.Remove(this.HintB);
             UI.Children.Add(this.HintA = new HintElement(UI, Buttons.A, "Select", new Point(130, 660)));
             // Hidden at first. Update shows it whenever the header is not "MAIN MENU".
             UI.Children.Add(this.HintB = new HintElement(UI, Buttons.B, "Back", new Point(255, 661)) { IsVisible = false });
@@ -588,6 +590,9 @@ namespace Obvofen.Core.Factories.Scenes
                     // check input for back
                     if (Engine.Input.IsClicked(Buttons.B) && currentItem.Owner != null)
                     {
+                        // Leaving the audio menu saves the volumes, as its "< Back" row does.
+                        if (currentItem.Name == "Audio")
+                            Engine.PlayerProfile.Save();
                         // B goes up one level and always lands on the first row. At the root,
                         // Owner is null, so B does nothing.
                         this.ChangeSelection(currentItem.Owner, currentItem.Owner.Name);

@@ -1186,11 +1186,10 @@ namespace Obvofen.Core.Factories.Scenes
                                 Messages.Show(string.Format("{0} of 30 Stars Acquired", Engine.PlayerProfile.Stars), TimeSpan.FromSeconds(2));
                                 break;
                             case ObvofenMapPickupType.PulseAmmo:
-                                // bossEntity is dereferenced here, so these weapon pickups assume
-                                // the level has a boss. The weapon is granted only after the boss
-                                // is dead, but the pickup is still used up if it is touched
+                                // In a level with a boss, the weapon is granted only after the
+                                // boss is dead, but the pickup is still used up if it is touched
                                 // earlier.
-                                if (!bossEntity.IsAlive)
+                                if (bossEntity == null || !bossEntity.IsAlive)
                                 {
                                     PlayerShip.Weapons.Add(new PlayerRapidPulveriser(PlayerShip.Weapons, true), false);
 
@@ -1200,7 +1199,7 @@ namespace Obvofen.Core.Factories.Scenes
                                 }
                                 break;
                             case ObvofenMapPickupType.PlasmaAmmo:
-                                if (!bossEntity.IsAlive)
+                                if (bossEntity == null || !bossEntity.IsAlive)
                                 {
                                     PlayerShip.Weapons.Add(new PlayerPlasmaCannon(PlayerShip.Weapons, true, true), false);
 
@@ -1209,7 +1208,7 @@ namespace Obvofen.Core.Factories.Scenes
                                 }
                                 break;
                             case ObvofenMapPickupType.GravikAmmo:
-                                if (!bossEntity.IsAlive)
+                                if (bossEntity == null || !bossEntity.IsAlive)
                                 {
                                     PlayerShip.Weapons.Add(new PlayerGravikPulsar(PlayerShip.Weapons, true), false);
 
@@ -1218,7 +1217,7 @@ namespace Obvofen.Core.Factories.Scenes
                                 }
                                 break;
                             case ObvofenMapPickupType.BurnerAmmo:
-                                if (!bossEntity.IsAlive)
+                                if (bossEntity == null || !bossEntity.IsAlive)
                                 {
                                     PlayerShip.Weapons.Add(new PlayerPlasmaBurner(PlayerShip.Weapons, true), false);
 
@@ -1227,7 +1226,7 @@ namespace Obvofen.Core.Factories.Scenes
                                 }
                                 break;
                             case ObvofenMapPickupType.ProxyAmmo:
-                                if (!bossEntity.IsAlive)
+                                if (bossEntity == null || !bossEntity.IsAlive)
                                 {
                                     PlayerShip.Weapons.Add(new PlayerProxyWeapon(PlayerShip.Weapons, true), false);
                                     PlayerShip.Weapons.SelectedIndex = PlayerShip.Weapons.Count - 1;

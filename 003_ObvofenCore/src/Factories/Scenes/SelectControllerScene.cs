@@ -53,8 +53,8 @@ namespace Obvofen.Core.Factories.Scenes
             Vector2 size = TextFont.MeasureString(Text);
             TextPos = new Vector2(960f - (size.X * 0.5f), 750f);
 
-            // Subscribed from the constructor; it is only removed once a sign-in this scene asked
-            // for arrives.
+            // Subscribed from the constructor; it is removed once a sign-in this scene asked for
+            // arrives, or when the scene is unloaded.
             SignedInGamer.SignedIn += new EventHandler<SignedInEventArgs>(SignedInGamer_SignedIn);
         }
 
@@ -101,6 +101,12 @@ namespace Obvofen.Core.Factories.Scenes
             }
         }
 
+        public override void UnloadContent()
+        {
+            SignedInGamer.SignedIn -= new EventHandler<SignedInEventArgs>(SignedInGamer_SignedIn);
+            base.UnloadContent();
+        }
+
         private void CheckForInput()
         {
             // Checks all four pads every frame; when several hold Start, the highest index wins
@@ -110,7 +116,7 @@ namespace Obvofen.Core.Factories.Scenes
                 GamePadState currentPadState = GamePad.GetState((PlayerIndex)padIndex);
 
                 // if that controller input is connected and they press Start, then select this controller!
-                if (currentPadState.IsConnected && currentPadState.IsButtonDown(Buttons.Start))
+                if (currentPadState.IsConnected && currentPadState.IsButtonDown(Buttons.Start) && !movingOn)
                 {
                     PlayerIndex index = (PlayerIndex)padIndex;
                     this.SelectedPlayer = index;
@@ -138,14 +144,15 @@ namespace Obvofen.Core.Factories.Scenes
                             Engine.InitializeGamer(gamer);
 
                             // An already signed-in gamer moves on straight away, without the
-                            // sign-in flags in Update.
+                            // sign-in flags in Update, but only once.
+                            movingOn = true;
                             Engine.Scenes.Add(new SelectStorageScene(), true);
                             Engine.Scenes.Remove(this);
                         }
-                        else // Gamer hasn't got a gamer tag yet? Tell them to make one.
+                        else if (!Guide.IsVisible) // Gamer hasn't got a gamer tag yet? Tell them to make one.
                         {
-                            // Shows a one-pane sign-in; the result comes back through the SignedIn
-                            // event.
+                            // Shows a one-pane sign-in, unless the Guide is already open; the
+                            // result comes back through the SignedIn event.
                             Guide.ShowSignIn(1, false);
                         }
                     }

@@ -51,8 +51,8 @@ namespace Obvofen.Core.Factories.Scenes
 
         public override void GotFocus(Scene previousScene)
         {
-            // Loading starts each time the scene gains focus. Loaded removes its own handler, so a
-            // callback runs once.
+            // Loading starts each time the scene gains focus. Loaded removes its own handler once
+            // the task is complete, so a completed result is handled once.
             Engine.Storage.Initialize();
             Engine.Storage.TryLoad(Loaded);
             
@@ -61,12 +61,12 @@ namespace Obvofen.Core.Factories.Scenes
 
         private void Loaded(StorageTask t)
         {
-            Engine.Storage.ClearHandlers(Loaded);
-
             // Incomplete results are ignored and the scene waits. A failure or a missing profile
             // goes to device selection with the reason.
             if (t.Complete)
             {
+                Engine.Storage.ClearHandlers(Loaded);
+
                 if (t.Success && t.Context != null)
                 {
                     Engine.PlayerProfile = t.Context;

@@ -273,8 +273,9 @@ namespace Obvofen.Core.Factories.Scenes
         private void UpdateStatValues()
         {
             values[1] = string.Join("\n", Engine.PlayerProfile.Levels.Select(t => t.IsComplete ? "Yes" : "").ToArray());
-            // Only the Minutes and Seconds components are shown, so 75 seconds displays as 01:15.
-            values[2] = string.Join("\n", Engine.PlayerProfile.Levels.Select(t => t.IsComplete ? t.StatTimeTaken.Minutes.ToString().PadLeft(2, '0') + ":" + t.StatTimeTaken.Seconds.ToString().PadLeft(2, '0') : "--").ToArray());
+            // Whole minutes and seconds are shown, so 75 seconds displays as 01:15 and an hour
+            // and a quarter as 75:00.
+            values[2] = string.Join("\n", Engine.PlayerProfile.Levels.Select(t => t.IsComplete ? ((int)t.StatTimeTaken.TotalMinutes).ToString().PadLeft(2, '0') + ":" + t.StatTimeTaken.Seconds.ToString().PadLeft(2, '0') : "--").ToArray());
             values[3] = string.Join("\n", Engine.PlayerProfile.Levels.Select(t => t.IsComplete ? t.StatEnemiesKilled + " of " + t.StatTotalEnemies : "--").ToArray());
 
             statFont = UI.Fonts.Moire[UIFontSize.Bold24];
