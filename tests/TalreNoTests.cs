@@ -1,8 +1,10 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using TalreNo;
+using TalreNo.Legacy;
 using TalreNo.Modelling;
 using Xunit;
 
@@ -36,11 +38,28 @@ namespace Obvofen.Tests
             return map;
         }
 
+        /// <summary>
+        /// Runs the action on a machine whose culture writes decimals with a comma.
+        /// </summary>
+        private static void InCommaCulture(Action action)
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                action();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         [Fact]
-        public void GmfWriterAndReaderRoundTripEveryTag()
+        public void GmfWriterAndReaderRoundTripEveryTag() => InCommaCulture(() =>
         {
             var map = Square();
-            map.Keys = new[] { new ObvofenMapKey("Key.Red", new Vector3(1, 0, 3)) { DoorName = "Door.Red", Color = new Color(255, 128, 0) } };
+            map.Keys = new[] { new ObvofenMapKey("Key.Red", new Vector3(1.5f, 0, 3)) { DoorName = "Door.Red", Color = new Color(255, 128, 0) } };
             map.AddEnemy(new ObvofenMapEnemy("Serpentine", "Path.A", ObvofenMapEntityDirection.Backward, new Vector3(2, 0, 1)));
             map.AddSpawnPoint(new Vector3(1, 0, 1));
             map.AddPickup(new ObvofenMapPickup(new Vector3(3, 0, 3), ObvofenMapPickupType.BossTrigger));
@@ -56,14 +75,14 @@ namespace Obvofen.Tests
             Assert.Equal(new[] { "Door.Red", "WorldMesh" }, read.Meshes.Select(m => m.Name));
             Assert.Equal(map["WorldMesh"].Indices, read["WorldMesh"].Indices);
             var key = Assert.Single(read.Keys);
-            Assert.Equal(("Key.Red", new Vector3(1, 0, 3), "Door.Red", new Color(255, 128, 0)), (key.Name, key.Position, key.DoorName, key.Color));
+            Assert.Equal(("Key.Red", new Vector3(1.5f, 0, 3), "Door.Red", new Color(255, 128, 0)), (key.Name, key.Position, key.DoorName, key.Color));
             var enemy = Assert.Single(read.Enemies);
             Assert.Equal(("Serpentine", "Path.A", ObvofenMapEntityDirection.Backward, new Vector3(2, 0, 1)), (enemy.Type, enemy.Constraint, enemy.Direction, enemy.Position));
             Assert.Equal(new Vector3(1, 0, 1), Assert.Single(read.SpawnPoints).Position);
             var pickup = Assert.Single(read.Pickups);
             Assert.Equal((ObvofenMapPickupType.BossTrigger, new Vector3(3, 0, 3)), (pickup.Type, pickup.Position));
             Assert.Equal(map.FinishPoint, read.FinishPoint);
-        }
+        });
 
         [Fact]
         public void UnknownGmfTagFailsTheRead()
@@ -93,6 +112,27 @@ namespace Obvofen.Tests
             Assert.Equal(("Door.A", Color.Red), (key.DoorName, key.Color));
             Assert.Equal(new BoundingSphere(Vector3.Zero, 2), map.FinishPoint);
         }
+
+        [Fact]
+        public void ImportObjPairsMoreKeysAndDoorsThanThereAreColours()
+        {
+            var lines = "v 0 0 0\nv 1 0 0\n" + string.Concat(Enumerable.Range(0, 7).Select(i => "o Door." + i + "\nf 1 2\no Key" + i + "\nf 1 2\n"));
+            var map = new ObvofenMap();
+            map.ImportObj(WriteFile("level.obj", lines));
+
+            Assert.Equal(7, map.Keys.Length);
+            Assert.Equal(("Door.6", Color.Red), (map.Keys[6].DoorName, map.Keys[6].Color));
+        }
+
+        [Fact]
+        public void DiagramFileReadsPointDecimalsAndCrlfLines() => InCommaCulture(() =>
+        {
+            var file = new DiagramFile(WriteFile("model.diagram", "o Body\r\nv 1.5 0 2\r\nv 0 0 0\r\nf 1 2\r\n"));
+
+            Assert.Equal(new Vector3(1.5f, 0, 2), file.Positions[0]);
+            Assert.True(file.ContainsMeshName("Body"));
+            Assert.Equal(new short[] { 0, 1 }, file["Body"].Indices);
+        });
 
         [Fact]
         public void ImportObjReadsTheLevFileBesideIt()
@@ -138,12 +178,20 @@ namespace Obvofen.Tests
         public void CollidersFollowTheMeshEdges()
         {
             var map = Square();
+            map.Meshes = map.Meshes.Concat(new[] { new ObvofenMapMesh("Wall.Outer", 0, 1), new ObvofenMapMesh("Floor.Inner", 1, 2) }).ToArray();
             map.BuildColliders();
 
             var walls = map["WorldMesh"].Colliders;
             Assert.True(walls.TestCollision(new BoundingSphere(new Vector3(2, 0, 0.3f), 0.2f), 1f));
             Assert.False(walls.TestCollision(new BoundingSphere(new Vector3(2, 0, 2), 0.5f), 1f));
+            // A ray from the middle reaches the nearest edge, 2 units away, only when allowed to.
+            var ray = new Ray(new Vector3(2, 0, 2), Vector3.Forward);
+            Assert.True(walls.TestCollision(ray, 3f));
+            Assert.False(walls.TestCollision(ray, 1f));
             Assert.Equal(ObvofenMapCollisionTrait.Door, map["Door.Red"].Colliders.Traits);
+            // Walls are solid, and floors are no doors.
+            Assert.Equal(ObvofenMapCollisionTrait.Contact, map["Wall.Outer"].Colliders.Traits);
+            Assert.False(map["Floor.Inner"].Colliders.Traits.HasFlag(ObvofenMapCollisionTrait.Door));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -97,8 +98,8 @@ namespace TalreNo
         {
             String[] center = parts[1].Split(',');
             // The finish centre always lies at Y = 0.
-            Vector3 position = new Vector3(Single.Parse(center[0]), 0f, Single.Parse(center[1]));
-            Single radius = Single.Parse(parts[2]);
+            Vector3 position = new Vector3(Single.Parse(center[0], CultureInfo.InvariantCulture), 0f, Single.Parse(center[1], CultureInfo.InvariantCulture));
+            Single radius = Single.Parse(parts[2], CultureInfo.InvariantCulture);
             return new BoundingSphere(position, radius);
         }
         private Vector3 ReadVector3(String sourceValue)
@@ -106,8 +107,8 @@ namespace TalreNo
             String[] bits = sourceValue.Split(',');
             // First and last fields: "3,7" gives (3, 0, 7), while a single value "4" gives (4, 0,
             // 4).
-            Single x = Single.Parse(bits.First());
-            Single z = Single.Parse(bits.Last());
+            Single x = Single.Parse(bits.First(), CultureInfo.InvariantCulture);
+            Single z = Single.Parse(bits.Last(), CultureInfo.InvariantCulture);
             return new Vector3(x, 0f, z);
         }
         private List<Vector3> ReadPositions(String[] parts)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
@@ -108,9 +109,8 @@ namespace TalreNo
         {
             if(source["entities"].Children.Has("fpoint")) {
                 var position = ReadVector3(source["entities"]["fpoint"].Attributes.TryGetValue("position", "0,0"));
-                // float.Parse uses the current culture, so decimal separators depend on the
-                // machine locale.
-                var radius = float.Parse(source["entities"]["fpoint"].Attributes.TryGetValue("radius", "0"));
+                // Decimals use a point whatever the machine locale.
+                var radius = float.Parse(source["entities"]["fpoint"].Attributes.TryGetValue("radius", "0"), CultureInfo.InvariantCulture);
                 return new BoundingSphere(position, radius);
             }
             return new BoundingSphere(Vector3.Zero, 1.0f);
@@ -123,8 +123,8 @@ namespace TalreNo
         private Vector3 ReadVector3(string sourceValue)
         {
             var parts = sourceValue.Split(',');
-            var x = float.Parse(parts.First());
-            var y = float.Parse(parts.Last());
+            var x = float.Parse(parts.First(), CultureInfo.InvariantCulture);
+            var y = float.Parse(parts.Last(), CultureInfo.InvariantCulture);
 
             return new Vector3(x, 0, y);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -134,9 +135,9 @@ namespace TalreNo
 
         private Vector3 ParsePosition(string[] tokens)
         {
-            float x = float.Parse(tokens[1]);
-            float y = float.Parse(tokens[2]);
-            float z = float.Parse(tokens[3]);
+            float x = float.Parse(tokens[1], CultureInfo.InvariantCulture);
+            float y = float.Parse(tokens[2], CultureInfo.InvariantCulture);
+            float z = float.Parse(tokens[3], CultureInfo.InvariantCulture);
 
             return new Vector3(x, y, z);
         }

@@ -338,13 +338,13 @@ namespace TalreNo
                 };
 
                 // Keys beyond the number of doors keep an empty DoorName and no colour. The colours
-                // array has six entries, so this step handles at most six pairs.
+                // array has six entries, which repeat from the seventh pair on.
                 for (int i = 0; i < this.Keys.Length; i++)
                 {
                     if (doors.Length > i)
                     {
                         this.Keys[i].DoorName = doors[i].Name;
-                        this.Keys[i].Color = colors[i];
+                        this.Keys[i].Color = colors[i % colors.Length];
                     }
                 }
 

@@ -83,8 +83,8 @@ namespace TalreNo
             // that begins another must go before it. Unmatched names get None.
             string meshNameLow = meshName.ToLower();
 
-            // Anim, floor and ramp all give 1, since Animation and Floor equal Contact. Combined
-            // entries add bits: lava is 2 | 4 = 6, slime 1024 | 1 = 1025, ice 32 | 1 = 33.
+            // Anim, floor, ramp and wall all give Contact, since Animation and Floor equal it.
+            // Combined entries add bits: lava is 2 | 4 = 6, slime 1024 | Contact, ice 32 | Contact.
             if (meshNameLow.StartsWith("anim"))
                 this.Traits = ObvofenMapCollisionTrait.Animation;
             else if (meshNameLow.StartsWith("floor"))
@@ -94,7 +94,7 @@ namespace TalreNo
             else if (meshNameLow.StartsWith("rail"))
                 this.Traits = ObvofenMapCollisionTrait.Bounce;
             else if (meshNameLow.StartsWith("wall"))
-                this.Traits = ObvofenMapCollisionTrait.None;
+                this.Traits = ObvofenMapCollisionTrait.Contact;
             else if (meshNameLow.StartsWith("door"))
                 this.Traits = ObvofenMapCollisionTrait.Door;
             else if (meshNameLow.StartsWith("lava"))
@@ -166,7 +166,7 @@ namespace TalreNo
             for (int i = 0; i < Elements.Length; i++) {
                 var intersects = ray.Intersects(Elements[i]);
 
-                if (intersects != null && intersects.Value < 0.5f)
+                if (intersects != null && intersects.Value < maxDistance)
                     return true;
             }
 

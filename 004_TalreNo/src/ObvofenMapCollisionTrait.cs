@@ -85,7 +85,7 @@ namespace TalreNo
         /// <summary>
         /// Ground collision. Ensures a surface is solid on its upright orientation.
         /// </summary>
-        Contact = 1,
+        Contact = 1 << 13,
         /// <summary>
         /// No collision. Allows passage into it.
         /// </summary>

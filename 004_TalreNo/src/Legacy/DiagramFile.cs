@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.IO;
 using Microsoft.Xna.Framework;
@@ -77,7 +78,7 @@ namespace TalreNo.Legacy
             
             string[] lines = this.FileReadAllLines(filename);
             // The last mesh is only added after the loop, and only if no template of the same name
-            // was added; a file without an "o" line fails there.
+            // was added; a file without an "o" line has no mesh to add.
             for (int i=0; i < lines.Length; i++)
             {
                 string line = lines[i];
@@ -104,7 +105,7 @@ namespace TalreNo.Legacy
             }
 
             // Only add if it hasn't already
-            if (!this.ContainsMeshName(lastMesh.Name))
+            if (lastMesh != null && !this.ContainsMeshName(lastMesh.Name))
                 this.MeshTemplates.Add(lastMesh);
         }
 
@@ -124,9 +125,9 @@ namespace TalreNo.Legacy
 
         private Vector3 Vertex(string[] tokens)
         {
-            float x = float.Parse(tokens[1]);
-            float y = float.Parse(tokens[2]);
-            float z = float.Parse(tokens[3]);
+            float x = float.Parse(tokens[1], CultureInfo.InvariantCulture);
+            float y = float.Parse(tokens[2], CultureInfo.InvariantCulture);
+            float z = float.Parse(tokens[3], CultureInfo.InvariantCulture);
 
             return new Vector3(x, y, z);
         }
@@ -161,10 +162,9 @@ namespace TalreNo.Legacy
             using (var r = new StreamReader(s))
                 result = r.ReadToEnd();
 
-            // Splits only on '\n'. With CRLF files each line keeps a trailing '\r': numbers still
-            // parse because trailing white space is allowed, but mesh names keep it. Blank lines
-            // match no case and are skipped.
-            return result.Split('\n');
+            // CRLF line ends are turned into '\n' first, so no line keeps a trailing '\r'. Blank
+            // lines match no case and are skipped.
+            return result.Replace("\r\n", "\n").Split('\n');
         }
 
         #endregion

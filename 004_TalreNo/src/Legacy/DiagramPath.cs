@@ -157,9 +157,10 @@ namespace TalreNo.Legacy
         /// </summary>
         public void GenerateTangents()
         {
-            // Appends, so calling again after tangents exist adds a second set that GetPosition
-            // never reads. Each tangent is the negated step to the next element, wrapping at the
-            // end: elements (0,0,0), (1,0,0) give (-1,0,0) and (1,0,0).
+            // Replaces any earlier set, so the tangents follow the current elements. Each tangent
+            // is the negated step to the next element, wrapping at the end: elements (0,0,0),
+            // (1,0,0) give (-1,0,0) and (1,0,0).
+            this.Tangents.Clear();
             for (int i = 0; i < this.Elements.Count; i++)
             {
                 Vector3 vertex1 = this.Elements[i];
