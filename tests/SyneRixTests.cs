@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using SyneRix;
 using Xunit;
 
@@ -27,6 +29,25 @@ namespace Obvofen.Tests
             Assert.Equal("Door.A", doc["entities"]["key"].Attributes["door"].Value);
             Assert.Equal("0,0", doc["entities"]["enemy"].Attributes.TryGetValue("constraint", "0,0"));
             Assert.True(children.Has("enemy"));
+        }
+
+        [Fact]
+        public void AttributeValuesKeepEqualsSignsAndReadPointDecimalsWhateverTheCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                var doc = XmlDocument.FromSourceCode("<level><link href=\"page?id=2\"/><fpoint position=\"1.5,2\" radius=\"0.5\"/></level>");
+
+                Assert.Equal("page?id=2", doc["link"].Attributes["href"].Value);
+                Assert.Equal(new Vector2(1.5f, 2), doc["fpoint"].GetAttribute<Vector2>("position"));
+                Assert.Equal(0.5f, doc["fpoint"].GetAttribute<float>("radius"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -57,8 +57,8 @@ namespace SyneRix
             // These defaults stay when the declaration lacks either version or encoding.
             String xmlEncoding = "UTF-8";
 
-            // Strip newlines
-            buffer = buffer.Replace("\n", "").Replace("\r", "");
+            // Newlines become spaces, so names, attributes and words on separate lines stay apart
+            buffer = buffer.Replace("\r", "").Replace("\n", " ");
 
             // Stops when no further complete "<...>" pair is found, so trailing text after the
             // last tag is dropped.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 using SyneRix.Helpers;
 using System.Linq;
@@ -143,9 +144,9 @@ namespace SyneRix
             {
                 return (T)Convert.ChangeType(XnaHelper.ParseVector3(value), typeof(Vector3), null);
             }
-            // Other types go through Convert.ChangeType with no format provider, so number parsing
-            // follows the current culture and bad text throws.
-            return (T)Convert.ChangeType(Attributes[name].Value, typeof(T), null);
+            // Other types go through Convert.ChangeType, with numbers read with a point for
+            // decimals whatever the current culture; bad text throws.
+            return (T)Convert.ChangeType(Attributes[name].Value, typeof(T), CultureInfo.InvariantCulture);
         }
     }
 

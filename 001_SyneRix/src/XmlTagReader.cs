@@ -129,8 +129,11 @@ namespace SyneRix
                             }
                             break;
                         case '=':
-                            // Read into the attribute value instead
-                            readType = ReadType.AttValue;
+                            // Inside a value the sign is kept; elsewhere it starts the value.
+                            if (readType == ReadType.AttValue)
+                                readAttValue += thisChar;
+                            else
+                                readType = ReadType.AttValue;
                             break;
                         default:
                             

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 
 namespace SyneRix.Helpers
@@ -7,31 +8,31 @@ namespace SyneRix.Helpers
     {
         internal static Vector2 ParseVector2(String value)
         {
-            // Parsing uses the current culture, so a locale with comma decimals conflicts with the
+            // Decimals use a point whatever the current culture, so they never clash with the
             // comma separator.
             String[] split = value.Split(',');
             // Too few components throws IndexOutOfRangeException; extra components are ignored.
-            float x = float.Parse(split[0]);
-            float y = float.Parse(split[1]);
+            float x = float.Parse(split[0], CultureInfo.InvariantCulture);
+            float y = float.Parse(split[1], CultureInfo.InvariantCulture);
             return new Vector2(x, y);
         }
 
         internal static Vector3 ParseVector3(String value)
         {
             String[] split = value.Split(',');
-            float x = float.Parse(split[0]);
-            float y = float.Parse(split[1]);
-            float z = float.Parse(split[2]);
+            float x = float.Parse(split[0], CultureInfo.InvariantCulture);
+            float y = float.Parse(split[1], CultureInfo.InvariantCulture);
+            float z = float.Parse(split[2], CultureInfo.InvariantCulture);
             return new Vector3(x, y, z);
         }
 
         internal static Vector4 ParseVector4(String value)
         {
             String[] split = value.Split(',');
-            float x = float.Parse(split[0]);
-            float y = float.Parse(split[1]);
-            float z = float.Parse(split[2]);
-            float w = float.Parse(split[3]);
+            float x = float.Parse(split[0], CultureInfo.InvariantCulture);
+            float y = float.Parse(split[1], CultureInfo.InvariantCulture);
+            float z = float.Parse(split[2], CultureInfo.InvariantCulture);
+            float w = float.Parse(split[3], CultureInfo.InvariantCulture);
             return new Vector4(x, y, z, w);
         }
 
