@@ -45,9 +45,14 @@ namespace Obvofen.Tests
             Assert.True(host.Invoke(() => host.Play.bossScreen.HasFlashed));
             Assert.NotEqual(ObvofenMapDoorState.Open, host.Invoke(() => host.Play.Level.Model.Map["Door.Trap"].DoorState));
 
-            // Turn round to face the boss, then hold the trigger.
+            // Turn round to face the boss, then hold the trigger; the ship stands still in the
+            // boss's fire, so it is given the health to outlast it.
             host.TurnTo(180);
-            host.Invoke(() => host.Pad.SetSticks(Vector2.Zero, Vector2.Zero, 0, 1));
+            host.Invoke(() =>
+            {
+                host.Play.PlayerShip.Health = 1000;
+                host.Pad.SetSticks(Vector2.Zero, Vector2.Zero, 0, 1);
+            });
             host.RunUntil(() => !boss.IsAlive, 1500);
             host.Invoke(() => host.Pad.Release());
             Assert.Equal(ObvofenMapDoorState.Open, host.Invoke(() => host.Play.Level.Model.Map["Door.UnkeyedExit"].DoorState));
