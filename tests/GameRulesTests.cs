@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
@@ -109,18 +108,9 @@ namespace Obvofen.Tests
         }
 
         [Fact]
-        public void VectorsParseWithAPointWhateverTheCulture()
+        public void VectorsParseWithAPointWhateverTheCulture() => TalreNoTests.InCommaCulture(() =>
         {
-            var culture = CultureInfo.CurrentCulture;
-            try
-            {
-                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-                Assert.Equal(new Vector2(1.5f, 2), XnaHelper.ParseVector2("1.5,2"));
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
-        }
+            Assert.Equal(new Vector2(1.5f, 2), XnaHelper.ParseVector2("1.5,2"));
+        });
     }
 }

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using SyneRix;
@@ -32,22 +31,13 @@ namespace Obvofen.Tests
         }
 
         [Fact]
-        public void AttributeValuesKeepEqualsSignsAndReadPointDecimalsWhateverTheCulture()
+        public void AttributeValuesKeepEqualsSignsAndReadPointDecimalsWhateverTheCulture() => TalreNoTests.InCommaCulture(() =>
         {
-            var culture = CultureInfo.CurrentCulture;
-            try
-            {
-                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-                var doc = XmlDocument.FromSourceCode("<level><link href=\"page?id=2\"/><fpoint position=\"1.5,2\" radius=\"0.5\"/></level>");
+            var doc = XmlDocument.FromSourceCode("<level><link href=\"page?id=2\"/><fpoint position=\"1.5,2\" radius=\"0.5\"/></level>");
 
-                Assert.Equal("page?id=2", doc["link"].Attributes["href"].Value);
-                Assert.Equal(new Vector2(1.5f, 2), doc["fpoint"].GetAttribute<Vector2>("position"));
-                Assert.Equal(0.5f, doc["fpoint"].GetAttribute<float>("radius"));
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
-        }
+            Assert.Equal("page?id=2", doc["link"].Attributes["href"].Value);
+            Assert.Equal(new Vector2(1.5f, 2), doc["fpoint"].GetAttribute<Vector2>("position"));
+            Assert.Equal(0.5f, doc["fpoint"].GetAttribute<float>("radius"));
+        });
     }
 }

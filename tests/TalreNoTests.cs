@@ -41,7 +41,7 @@ namespace Obvofen.Tests
         /// <summary>
         /// Runs the action on a machine whose culture writes decimals with a comma.
         /// </summary>
-        private static void InCommaCulture(Action action)
+        internal static void InCommaCulture(Action action)
         {
             var culture = CultureInfo.CurrentCulture;
             try
