@@ -76,7 +76,11 @@ namespace Obvofen.Tests
             host.Press(Buttons.A);
             host.Press(Buttons.A);
             host.Press(Buttons.DPadDown);
-            host.Press(Buttons.DPadRight);
+            // A held direction steps as the menu's 500 ms timer runs out, which a tap may also
+            // meet before its click, so the test holds right until the first step.
+            host.Invoke(() => host.Pad.SetButton(Buttons.DPadRight, true));
+            host.RunUntil(() => Engine.Settings.SoundVolume > 0.21f);
+            host.Invoke(() => host.Pad.SetButton(Buttons.DPadRight, false));
             Assert.Equal(0.25f, Engine.Settings.SoundVolume, 3);
             Assert.Equal(0.25f, SoundEffect.MasterVolume, 3);
         }
