@@ -16,7 +16,7 @@ namespace Obvofen.Core
     /// </summary>
     public class ObvofenLevel
     {
-        private BoundingSphere testCollisonSphere;
+        private BoundingSphere testCollisionSphere;
         private const string STR_WORLD = "World";
         public const string STR_WORLD_MESH = "WorldMesh";
         private const string STR_GOT_KEY = "GotKey";
@@ -76,7 +76,7 @@ namespace Obvofen.Core
             KeyCollider = new BoundingSphere(Vector3.Zero, 0.3F);
 
             Model.Map.BuildColliders();
-            testCollisonSphere = new BoundingSphere(Vector3.Zero, 1);
+            testCollisionSphere = new BoundingSphere(Vector3.Zero, 1);
 
             int ix;
             // Blue keys are drawn and announced as DodgerBlue; the pickup message only matches
@@ -233,11 +233,11 @@ namespace Obvofen.Core
         /// </summary>
         public bool TestCollision(ref Vector3 pos, Vector3 direction, float radius, float maxDistance, bool playerTest, bool enemiesCollideWithTraps)
         {
-            testCollisonSphere.Center = pos + direction;
-            testCollisonSphere.Radius = radius;
+            testCollisionSphere.Center = pos + direction;
+            testCollisionSphere.Radius = radius;
 
             // TEST FOR COLLISION BY WALLS
-            if (Owner.Colliders.Intersects(ref testCollisonSphere)) return true;
+            if (Owner.Colliders.Intersects(ref testCollisionSphere)) return true;
 
             // TEST FOR COLLISION BY TRIGGERS
             if (playerTest)
@@ -263,7 +263,7 @@ namespace Obvofen.Core
             {
                 if (door.DoorState == ObvofenMapDoorState.Open) continue;
                 // Open doors never block. A Closing door is also passable until its fade finishes.
-                var doorCollision = door.Colliders.TestCollision(testCollisonSphere, 2F);
+                var doorCollision = door.Colliders.TestCollision(testCollisionSphere, 2F);
                 if (doorCollision && door.DoorState != ObvofenMapDoorState.Closing)
                 {
                     var key = Model.Map.Keys.FirstOrDefault(t => t.DoorName == door.Name);
@@ -341,7 +341,7 @@ namespace Obvofen.Core
                     KeyCollider.Center = k.Position;
                     // A key is picked up on overlap whether or not the move was otherwise blocked,
                     // because the wall and door tests return before this point.
-                    if (KeyCollider.Intersects(testCollisonSphere) && k.PickedUp == false)
+                    if (KeyCollider.Intersects(testCollisionSphere) && k.PickedUp == false)
                     {
                         Engine.Scenes.CurrentScene.Sounds.Play(STR_GOT_KEY, 0.5F);
                         if (k.Color == Color.Red)

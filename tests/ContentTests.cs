@@ -92,7 +92,7 @@ namespace Obvofen.Tests
                 shader.Projection = Square;
                 shader.ShipPosition = Vector3.Zero;
                 shader.Opacity = 1;
-                shader.Texutre = Engine.SharedContent.Load<Texture2D>("Sprites/WhiteSquare");
+                shader.Texture = Engine.SharedContent.Load<Texture2D>("Sprites/WhiteSquare");
                 var quad = new[]
                 {
                     new VertexPositionTexture(new Vector3(-1, 0, -1), Vector2.Zero),

@@ -532,7 +532,7 @@ namespace Obvofen.Core.Pooling
 			for (gIndex = 0; gIndex < this.Groups.Length; gIndex++)
 			{
 				Group group = this.Groups[gIndex];
-				this.Shader.Texutre = group.Texture;
+				this.Shader.Texture = group.Texture;
 				for (i = 0; i < this.Slots.Length; i++)
 				{
 					// A slot is drawn only while its GroupID matches the current group. A GroupID

@@ -37,7 +37,7 @@ namespace Obvofen.Core.Factories.Entities
             TakingDamage = TimeSpan.FromMilliseconds(500);
         }
 
-        private void StepAsside()
+        private void StepAside()
         {
             Position += Vector3.Transform(Vector3.Forward, Matrix.CreateRotationY(MathHelper.PiOver2 + MathHelper.ToRadians(RotationY))) * 0.05f;
         }

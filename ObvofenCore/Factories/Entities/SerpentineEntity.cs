@@ -17,7 +17,7 @@ namespace Obvofen.Core.Factories.Entities
     {
         private const string MODEL_ASSET = "Models/Circle_1x1";
         Vector3[] Path;
-        string PathConstriant = "";
+        string PathConstraint = "";
         const string SERPENTINE = "Serpentine";
         public Vector3[] PathPositions = new Vector3[7];
         /// <summary>
@@ -27,7 +27,7 @@ namespace Obvofen.Core.Factories.Entities
             : base(owner, MODEL_ASSET, 0.07f, 0.5f)
         {
             Position = position;
-            PathConstriant = pathConstraint;
+            PathConstraint = pathConstraint;
             Bump = () => { owner.PlayerShip.TakeDamage(2, DamageSource.Enemy);owner.Spark(ref owner.PlayerShip.Position, Color.White); };
             Health *= 2f;
             PathPositions = new Vector3[segments];
@@ -35,7 +35,7 @@ namespace Obvofen.Core.Factories.Entities
         }
         private void LoadPath()
         {
-            var mesh = Owner.Level.Model.Map[PathConstriant];
+            var mesh = Owner.Level.Model.Map[PathConstraint];
             var positions = new List<Vector3>();
             // Path order follows the first appearance of each index in the mesh indices.
             var indices = mesh.Indices.Distinct().ToArray();
@@ -70,7 +70,7 @@ namespace Obvofen.Core.Factories.Entities
             }
             Path = positions.Distinct().ToArray();
             // Places the segments on the path right after loading.
-            IncrimentWeight( 0.5f);
+            IncrementWeight( 0.5f);
         }
 
         public override void Update(GameTime gameTime)
@@ -78,10 +78,10 @@ namespace Obvofen.Core.Factories.Entities
             base.Update(gameTime);
 
             if (IsFrozen) return;
-            IncrimentWeight(0.5f);
+            IncrementWeight(0.5f);
             RotationY += 0.1f;
         }
-        private void IncrimentWeight(float value)
+        private void IncrementWeight(float value)
         {
             // Each update moves 0.00125 of the loop, so a full loop takes 800 updates; it wraps to
             // 0 at 1.

@@ -379,10 +379,10 @@ namespace Obvofen.Core.Factories.Entities
 
         private void Face(ref Vector3 p1)
         {
-            Vector3 posiion = Position;
+            Vector3 position = Position;
             // Z is negated in the atan2 so the angle matches XNA's forward (-Z) convention; the
             // 270 offset lines the model up with it.
-            float angle = (float)Math.Atan2(posiion.Z - p1.Z, p1.X - posiion.X);
+            float angle = (float)Math.Atan2(position.Z - p1.Z, p1.X - position.X);
             RotationY = MathHelper.ToDegrees(angle) - 270;
         }
 
@@ -574,7 +574,7 @@ namespace Obvofen.Core.Factories.Entities
             Engine.Device.SetVertexBuffer(Vertices);
             Engine.Device.Indices = Indices;
             Shader.ShipPosition = minis[0].Owner.Owner.PlayerShip.Position;
-            Shader.Texutre = minis[0].Owner.MiniSkullSprite;
+            Shader.Texture = minis[0].Owner.MiniSkullSprite;
             Shader.DiffuseColor = Color.White;
 
             for (int i = 0; i < minis.Length; i++)

@@ -261,7 +261,7 @@ namespace Obvofen.Core.Factories.Entities
             set { shader.Parameters[STR_FAR_PLANE].SetValue(value); }
         }
 
-        public Texture2D Texutre
+        public Texture2D Texture
         {
             get { return shader.Parameters[STR_TEXTURE].GetValueTexture2D(); }
             set { shader.Parameters[STR_TEXTURE].SetValue(value); }

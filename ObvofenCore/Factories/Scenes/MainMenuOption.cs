@@ -43,7 +43,7 @@ namespace Obvofen.Core.Factories.Scenes
         /// <summary>
         /// When navigating between values this is how many whole intervals to jump (i.e 5,10,20)
         /// </summary>
-        public int Incriment { get; set; }
+        public int Increment { get; set; }
         /// <summary>
         /// Represents if the option should stop at the end of the values.
         /// i.e end cap or wrap around.
@@ -92,7 +92,7 @@ namespace Obvofen.Core.Factories.Scenes
             this.ValueIndex = 0;
             this._min = 0;
             this._max = this.Values.Length;
-            this.Incriment = 1;
+            this.Increment = 1;
             this.Clamp = true;
         }
 
@@ -119,7 +119,7 @@ namespace Obvofen.Core.Factories.Scenes
             this.ValueIndex = 0;
             this._min = 0;
             this._max = this.Values.Length - 1;
-            this.Incriment = 1;
+            this.Increment = 1;
             this.Clamp = true;
             this.Postfix = "";
         }
@@ -181,8 +181,8 @@ namespace Obvofen.Core.Factories.Scenes
         public void NextValue()
         {
             // With Clamp set, a step past the end is dropped rather than shortened. For example,
-            // with Incriment 5 over 101 values, index 98 stays at 98 and Changed is not raised.
-            var nxt = this.ValueIndex + this.Incriment;
+            // with Increment 5 over 101 values, index 98 stays at 98 and Changed is not raised.
+            var nxt = this.ValueIndex + this.Increment;
             if (nxt >= this.Values.Length && this.Clamp)
             {
                 return;
@@ -203,9 +203,9 @@ namespace Obvofen.Core.Factories.Scenes
         /// </summary>
         public void PreviousValue()
         {
-            // With Clamp set, a step below 0 is dropped. For example, index 3 with Incriment 5
+            // With Clamp set, a step below 0 is dropped. For example, index 3 with Increment 5
             // stays at 3.
-            var nxt = this.ValueIndex - this.Incriment;
+            var nxt = this.ValueIndex - this.Increment;
             if (nxt < 0 && this.Clamp)
             {
                 return;

@@ -25,7 +25,7 @@ namespace Obvofen.Core.Factories.Scenes
         LabelElement[] itemLabels = null;
         LabelElement[] itemOptionLabels = null;
         float xSlideOffset = 0;
-        float xSlideAcceloration = 0;
+        float xSlideAcceleration = 0;
         bool lockMenu = false;
         bool playingMusic = false;
 
@@ -137,7 +137,7 @@ namespace Obvofen.Core.Factories.Scenes
         private void LoadMenu()
         {
             this.xSlideOffset = 0;
-            this.xSlideAcceloration = 0;
+            this.xSlideAcceleration = 0;
 
             this.rootMenuItem = new MainMenuItem("Main Menu");
 
@@ -193,7 +193,7 @@ namespace Obvofen.Core.Factories.Scenes
             // "75.3", is not found, and the option stays at index 0.
             optMusic.Option = new MainMenuOption("Volume", optAudio, 0, 100);
             optMusic.Option.SetCurrentValue((float)(Engine.Settings.MusicVolume * 100f));
-            optMusic.Option.Incriment = 5;
+            optMusic.Option.Increment = 5;
             optMusic.Option.Postfix = " %";
             optMusic.Option.Changed = delegate 
             {
@@ -207,7 +207,7 @@ namespace Obvofen.Core.Factories.Scenes
             // Rounded to one decimal, but it still has to render as a whole number to match a
             // value string.
             optSound.Option.SetCurrentValue(Math.Round(Engine.Settings.SoundVolume * 100f, 1));
-            optSound.Option.Incriment = 5;
+            optSound.Option.Increment = 5;
             optSound.Option.Postfix = " %";
             optSound.Option.Changed = delegate 
             {
@@ -385,7 +385,7 @@ namespace Obvofen.Core.Factories.Scenes
             // Starts the slide-in. The rows begin 20 px left of their resting place and ease back
             // over about 20 frames.
             this.xSlideOffset = 20;
-            xSlideAcceloration = 1f;
+            xSlideAcceleration = 1f;
         }
 
         /// <summary>
@@ -499,13 +499,13 @@ namespace Obvofen.Core.Factories.Scenes
                         xSlideOffset = 0;
                     }
 
-                    if (xSlideAcceloration > 0)
+                    if (xSlideAcceleration > 0)
                     {
-                        xSlideAcceloration -= 0.05f;
+                        xSlideAcceleration -= 0.05f;
                     }
-                    if (xSlideAcceloration < 0)
+                    if (xSlideAcceleration < 0)
                     {
-                        xSlideAcceloration = 0;
+                        xSlideAcceleration = 0;
                     }
 
 
@@ -560,8 +560,8 @@ namespace Obvofen.Core.Factories.Scenes
                     {
                         // The same shift is applied to rectangle and label, keeping the label 16
                         // px inside its rectangle.
-                        itemRects[i].X = 115 - (int)(xSlideOffset * xSlideAcceloration);
-                        itemLabels[i].X = 131 - (int)(xSlideOffset * xSlideAcceloration);
+                        itemRects[i].X = 115 - (int)(xSlideOffset * xSlideAcceleration);
+                        itemLabels[i].X = 131 - (int)(xSlideOffset * xSlideAcceleration);
                     }
                     for (int i = 0; i < itemOptionLabels.Length; i++)
                     {

@@ -25,7 +25,7 @@ namespace Obvofen.Core.Factories.Scenes
 		int selectionIndex;
 		
 		float xSlideOffset;
-		float xSlideAcceloration;
+		float xSlideAcceleration;
 
 		public RosterMenuScene() : base("RosterMenu")
 		{
@@ -324,19 +324,19 @@ namespace Obvofen.Core.Factories.Scenes
 				xSlideOffset = 0;
 			}
 			
-			if (xSlideAcceloration > 0)
+			if (xSlideAcceleration > 0)
 			{
-				xSlideAcceloration -= .05f;
+				xSlideAcceleration -= .05f;
 			}
 			
-			if (xSlideAcceloration < 0)
+			if (xSlideAcceleration < 0)
 			{
-				xSlideAcceloration = 0;
+				xSlideAcceleration = 0;
 			}
 
 			for(int l = 0; l < menuButtons.Count(); l++)
 			{
-				menuButtons[l].OffsetX = (int)(xSlideOffset * xSlideAcceloration);
+				menuButtons[l].OffsetX = (int)(xSlideOffset * xSlideAcceleration);
 			}
 
 			if (Engine.Input.IsClicked(Buttons.B))
@@ -371,7 +371,7 @@ namespace Obvofen.Core.Factories.Scenes
             LoadUI();
 			
 			xSlideOffset = 20f;
-			xSlideAcceloration = 1f;
+			xSlideAcceleration = 1f;
 
             UI.Bounds = new Rectangle(0, 0, 1366, 768);
 

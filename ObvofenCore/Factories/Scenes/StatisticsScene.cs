@@ -21,7 +21,7 @@ namespace Obvofen.Core.Factories.Scenes
         List<MenuButtonElement> menuButtons;
         MenuButtonElement currentButton;
         int selectionIndex;
-        float xSlideOffset = 0, xSlideAcceloration = 0;
+        float xSlideOffset = 0, xSlideAcceleration = 0;
         static string[] headers = { "Level No.", "Complete", "Time Taken", "Kills" };
         /// <summary>
         /// values[0] lists fixed level numbers 1 to 30. Columns 1 to 3 are filled one line per
@@ -40,8 +40,8 @@ namespace Obvofen.Core.Factories.Scenes
         /// <summary>
         /// Rows are visible only inside x 600..1800, y 450..740.
         /// </summary>
-        Rectangle statSissor = new Rectangle(600, 450, 1200, 290);
-        Rectangle defaultSissor;
+        Rectangle statScissor = new Rectangle(600, 450, 1200, 290);
+        Rectangle defaultScissor;
         Rectangle headerBackRect = new Rectangle(640, 372, 1100, 54);
         Color headerBackColor = new Color(58, 153, 39, 180);
         #region Initialization
@@ -210,14 +210,14 @@ namespace Obvofen.Core.Factories.Scenes
             if (xSlideOffset < 0)
                 xSlideOffset = 0;
 
-            if (xSlideAcceloration > 0)
-                xSlideAcceloration -= 0.05f;
-            if (xSlideAcceloration < 0)
-                xSlideAcceloration = 0;
+            if (xSlideAcceleration > 0)
+                xSlideAcceleration -= 0.05f;
+            if (xSlideAcceleration < 0)
+                xSlideAcceleration = 0;
 
             for (int i = 0; i < menuButtons.Count(); i++)
             {
-                menuButtons[i].OffsetX = (int)((float)xSlideOffset * xSlideAcceloration);
+                menuButtons[i].OffsetX = (int)((float)xSlideOffset * xSlideAcceleration);
             }
             #endregion
 
@@ -251,7 +251,7 @@ namespace Obvofen.Core.Factories.Scenes
             LoadUI();
 
             xSlideOffset = 20;
-            xSlideAcceloration = 1f;
+            xSlideAcceleration = 1f;
             selectionIndex = 0;
             currentButton = menuButtons[0];
             UI.Bounds = new Rectangle(0, 0, 1366, 768);
@@ -281,7 +281,7 @@ namespace Obvofen.Core.Factories.Scenes
             statFont = UI.Fonts.Moire[UIFontSize.Bold24];
             // Viewport bounds are captured here and restored after the table so later draws are
             // not clipped.
-            defaultSissor = Engine.Device.Viewport.Bounds;
+            defaultScissor = Engine.Device.Viewport.Bounds;
         }
 
         /// <summary>
@@ -292,14 +292,14 @@ namespace Obvofen.Core.Factories.Scenes
         {
             //1) Draw the scrollable contents.
             SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.AnisotropicClamp, DepthStencilState.Default, statRasterState);
-            Engine.Device.ScissorRectangle = statSissor;
+            Engine.Device.ScissorRectangle = statScissor;
 
             for (int i = 0; i < headers.Length; i++)
             {
                 SpriteBatch.DrawString(statFont, values[i], valuePositions[i] + valuesOffset, Color.White);
             }
 
-            Engine.Device.ScissorRectangle = defaultSissor;
+            Engine.Device.ScissorRectangle = defaultScissor;
 
 
             //2) Draw a mask for the scrollable area that prevents the contents from being visible outside the desired area. This may break batching, but there's not much I can do about that.

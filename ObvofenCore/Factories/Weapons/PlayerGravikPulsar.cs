@@ -20,7 +20,7 @@ namespace Obvofen.Core.Factories.Weapons
 
         private const string PLAYER_LASER = "PlayerLaser";
 
-        private const string GRAVIK_PUSAR_SOUND = "Laser";
+        private const string GRAVIK_PULSAR_SOUND = "Laser";
 
         private TimeSpan accumulation = TimeSpan.Zero;
 
