@@ -95,9 +95,9 @@ namespace Obvofen.Core
         /// </returns>
         public bool Intersects(ref Ray ray, float maxDist)
         {
-            float? Bounds = this.Bounds.Intersects(ray);
+            float? distance = this.Bounds.Intersects(ray);
 
-            if (!Bounds.HasValue || Bounds.Value > maxDist)
+            if (!distance.HasValue || distance.Value > maxDist)
             {
                 return false;
             }

@@ -2,7 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Obvofen.Pipeline.Lib;
-using DiagramCollisionMap = TalreNo.ObvofenMapCollisionMap;
+using TalreNo;
 
 namespace Obvofen.Core
 {
@@ -22,7 +22,7 @@ namespace Obvofen.Core
         public Vector3 Center;
         public float RotationY { get; set; }
         public Matrix Transform { get; set; }
-        public DiagramCollisionMap Colliders { get; set; }
+        public ObvofenMapCollisionMap Colliders { get; set; }
 
         internal DiagramModelMesh(string name, VertexBuffer vbo, IndexBuffer ibo, Vector3 center, int primitives, Color diffuse)
         {

@@ -66,11 +66,11 @@ namespace Obvofen.Core
 
                 var time = Owner.SceneTime;
                 // Whole minutes and seconds are shown, so an hour counts as 60 minutes.
-                var timestring1 = ((int)time.TotalMinutes).ToString().PadLeft(2, '0');
-                var timestring2 = time.Seconds.ToString().PadLeft(2, '0');
-                Owner.LabelTimeTaken.Text = timestring1 + ":" + timestring2;
+                var minutes = ((int)time.TotalMinutes).ToString().PadLeft(2, '0');
+                var seconds = time.Seconds.ToString().PadLeft(2, '0');
+                Owner.LabelTimeTaken.Text = minutes + ":" + seconds;
 
-                Owner.labelElement1.Text = "Stage Complete";
+                Owner.LabelStageResult.Text = "Stage Complete";
 
                 var maxEnemies = Owner.Level.Model.Map.Enemies.Length;
                 timeTaken = TimeSpan.FromTicks(Owner.SceneTime.Ticks);
@@ -91,11 +91,11 @@ namespace Obvofen.Core
             if (!IsComplete)
             {
                 var time = Owner.SceneTime;
-                var timestring1 = ((int)time.TotalMinutes).ToString().PadLeft(2, '0');
-                var timestring2 = time.Seconds.ToString().PadLeft(2, '0');
-                Owner.LabelTimeTaken.Text = timestring1 + ":" + timestring2;
+                var minutes = ((int)time.TotalMinutes).ToString().PadLeft(2, '0');
+                var seconds = time.Seconds.ToString().PadLeft(2, '0');
+                Owner.LabelTimeTaken.Text = minutes + ":" + seconds;
 
-                Owner.labelElement1.Text = "Stage Failed";
+                Owner.LabelStageResult.Text = "Stage Failed";
 
                 var maxEnemies = Owner.Level.Model.Map.Enemies.Length;
                 timeTaken = TimeSpan.FromTicks(Owner.SceneTime.Ticks);

@@ -48,10 +48,10 @@ namespace Obvofen.Core.Helpers
             // The end point is taken along the ray direction, one unit long.
             var rayEnd = rayStart + new Vector2(ray.Direction.X, ray.Direction.Z);
 
-            var denom = (rayEnd.X - rayStart.X) * (p1.Y - rayStart.Y) - (rayEnd.Y - rayStart.Y) * (p1.X - rayStart.X);
+            var lineParam = (rayEnd.X - rayStart.X) * (p1.Y - rayStart.Y) - (rayEnd.Y - rayStart.Y) * (p1.X - rayStart.X);
 
-            var numer = (p2.X - p1.X) * (p1.Y - rayStart.Y) - (p2.Y - p1.Y) * (p1.X - rayStart.X);
-            var denomm = (rayEnd.Y - rayStart.Y) * (p2.X - p1.X) - (rayEnd.X - rayStart.X) * (p2.Y - p1.Y);
+            var rayParam = (p2.X - p1.X) * (p1.Y - rayStart.Y) - (p2.Y - p1.Y) * (p1.X - rayStart.X);
+            var denom = (rayEnd.Y - rayStart.Y) * (p2.X - p1.X) - (rayEnd.X - rayStart.X) * (p2.Y - p1.Y);
 
             var doesCollide = false;
             var lineCollide = false;
@@ -59,9 +59,9 @@ namespace Obvofen.Core.Helpers
 
             // A near-zero denominator means the ray and the segment are parallel; they only count
             // as hitting when they also lie on the same line.
-            if (Math.Abs(denomm) <= 0.00001f)
+            if (Math.Abs(denom) <= 0.00001f)
             {
-                if (Math.Abs(denom) <= 0.00001f && Math.Abs(numer) <= 0.00001f)
+                if (Math.Abs(lineParam) <= 0.00001f && Math.Abs(rayParam) <= 0.00001f)
                 {
                     // The lines are parallel.
                     doesCollide = lineCollide = true;
@@ -70,12 +70,12 @@ namespace Obvofen.Core.Helpers
             }
             else
             {
-                denom /= denomm;
-                numer /= denomm;
+                lineParam /= denom;
+                rayParam /= denom;
 
                 // Both parameters must fall in [0,1], so only crossings within both the ray's unit
                 // span and the segment count.
-                if (denom >= 0.0f && denom <= 1.0f && numer >= 0.0f && numer <= 1.0f)
+                if (lineParam >= 0.0f && lineParam <= 1.0f && rayParam >= 0.0f && rayParam <= 1.0f)
                 {
                     doesCollide = true;
                 }

@@ -185,17 +185,17 @@ namespace Obvofen.Core.Pooling
             shader.Parameters["View"].SetValue(view);
             shader.Parameters["Projection"].SetValue(projection);
 
-            int an = -1;
+            int lastTexture = -1;
             for (int i = 0; i < INSTANCE_CAPACITY; i++)
             {
                 if (slots[i].IsActive)
                 {
                     // The texture is only set again when it differs from the previous active slot,
                     // saving changes when neighbouring slots share one.
-                    if (slots[i].Texture != an)
+                    if (slots[i].Texture != lastTexture)
                     {
-                        an = slots[i].Texture;
-                        shader.Parameters["InstanceTexture"].SetValue(textures[an]);
+                        lastTexture = slots[i].Texture;
+                        shader.Parameters["InstanceTexture"].SetValue(textures[lastTexture]);
                     }
                     shader.Parameters["World"].SetValue(slots[i].World);
                     shader.Parameters["Frame"].SetValue(slots[i].Frame);

@@ -8,7 +8,7 @@ namespace Obvofen.Core.Pooling
     {
         public static class AnimationTypes
         {
-            public const int SpendMoney = 4;
+            public const int WaverCharger = 4;
         }
     }
 }

@@ -23,13 +23,12 @@ namespace Obvofen.Core.Factories.Cameras
                 Matrix rotY = Matrix.CreateRotationY(MathHelper.ToRadians(RotationY));
                 // The eye sits 2 units behind the target in the camera's yaw and Zoom units above
                 // it. At Zoom 2 and RotationY 0 that is an offset of (0, 2, 2).
-                Vector3 front1 = Vector3.Transform(Vector3.Backward * 2, rotY) + Vector3.Up * Zoom;
+                Vector3 eyeOffset = Vector3.Transform(Vector3.Backward * 2, rotY) + Vector3.Up * Zoom;
 
-                Matrix rotY2 = Matrix.CreateRotationY(MathHelper.ToRadians(RotationY));
                 // The up vector is the yaw-rotated forward rather than world up. A straight-down
                 // view at high zoom then keeps a stable screen orientation.
-                Vector3 up = Vector3.Transform(Vector3.Forward, rotY2);
-                Vector3 trans = Position + front1;
+                Vector3 up = Vector3.Transform(Vector3.Forward, rotY);
+                Vector3 trans = Position + eyeOffset;
                 return Matrix.CreateLookAt(trans, Position, up);
 
             }

@@ -46,8 +46,8 @@ namespace Obvofen.Core.Factories.Elements {
 			var offset = this.Font[FontSize].MeasureString(Text.Replace("\0", "")) * 0.5f;
 			pos -= offset;
 			if (DropShadow) {
-				var moeKe = pos + new Vector2(DropShadowOffset, DropShadowOffset);
-				root.SpriteBatch.DrawString(Font[FontSize], subStr.Replace("\0",""), moeKe, DropShadowColor * Opacity * DropShadowOpacity);
+				var shadowPos = pos + new Vector2(DropShadowOffset, DropShadowOffset);
+				root.SpriteBatch.DrawString(Font[FontSize], subStr.Replace("\0",""), shadowPos, DropShadowColor * Opacity * DropShadowOpacity);
 			}
 			root.SpriteBatch.DrawString(Font[FontSize], subStr.Replace("\0",""), pos, FontColor * Opacity);
 		}

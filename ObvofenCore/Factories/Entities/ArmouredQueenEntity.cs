@@ -46,7 +46,7 @@ namespace Obvofen.Core.Factories.Entities
 
         #region Movement
 
-        private bool wholeRight = true;
+        private bool movingRight = true;
 
         private float minX;
 
@@ -107,17 +107,17 @@ namespace Obvofen.Core.Factories.Entities
                 return;
             }
 
-            if (wholeRight && Position.X > maxX)
+            if (movingRight && Position.X > maxX)
             {
-                wholeRight = false;
+                movingRight = false;
             }
 
-            if (!wholeRight && Position.X < minX)
+            if (!movingRight && Position.X < minX)
             {
-                wholeRight = true;
+                movingRight = true;
             }
 
-            Position.X += wholeRight ? 0.01f : -0.01f;
+            Position.X += movingRight ? 0.01f : -0.01f;
         }
 
         public override void Update(GameTime gameTime)

@@ -117,10 +117,10 @@ namespace Obvofen.Core.Factories.Entities
         {
             movementFract = 0;
             bool found = false;
-            int Whats = 0;
-            while (!found && Whats < 100)
+            int attempts = 0;
+            while (!found && attempts < 100)
             {
-                Whats++;
+                attempts++;
                 bool canMove = false;
                 switch (lastDir)
                 {

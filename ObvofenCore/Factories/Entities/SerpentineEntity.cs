@@ -117,14 +117,14 @@ namespace Obvofen.Core.Factories.Entities
         {
             int bpos =(int)Math.Floor((Path.Length) * weight);
             int cpos = bpos + 1 >= Path.Length ? 0 : bpos + 1;
-            float farmB = (float)bpos / (float)Path.Length;
-            float farmC = (float)cpos / (float)Path.Length;
+            float fracB = (float)bpos / (float)Path.Length;
+            float fracC = (float)cpos / (float)Path.Length;
             // On the final wrapping step the end fraction is treated as 1 instead of 0, so the
             // span stays positive.
-            if (farmC == 0 && bpos > 0)
-                farmC = 1;
-            var farm = farmC - farmB;
-            var ct = (weight - farmB) / farm;
+            if (fracC == 0 && bpos > 0)
+                fracC = 1;
+            var frac = fracC - fracB;
+            var ct = (weight - fracB) / frac;
             return Vector3.Lerp(Path[bpos], Path[cpos], ct);
         }
 

@@ -41,12 +41,12 @@ namespace Obvofen.Core.Factories.Scenes
         /// </summary>
         private Matrix translate = Matrix.CreateTranslation(960f, 540f, 0f);
         //Timing
-        TimeSpan tsa = TimeSpan.FromSeconds(14.3);
+        TimeSpan scatterTime = TimeSpan.FromSeconds(14.3);
         /// <summary>
         /// Intro music A starts 430 ms in; at 14.3 s music C starts and the scatter-and-fade phase
         /// begins.
         /// </summary>
-        TimeSpan tsb = TimeSpan.FromMilliseconds(430);
+        TimeSpan musicStartTime = TimeSpan.FromMilliseconds(430);
         // Sizes
         private const int MIN_PIXEL_SIZE = 3;
         private const int MAX_PIXEL_SIZE = 200;
@@ -176,7 +176,7 @@ namespace Obvofen.Core.Factories.Scenes
                     IntroMusicA.Volume *= 0.5f;
                     IntroMusicB.Play();
                 }
-                if (gameTime.TotalGameTime > tsa)
+                if (gameTime.TotalGameTime > scatterTime)
                 {
                     // After 14.3 s distance goes negative, so particles fly out past their pixels,
                     // and opacity falls 0.002 per frame, reaching 0 after 500 frames.
@@ -194,7 +194,7 @@ namespace Obvofen.Core.Factories.Scenes
                     Finish();
                     return;
                 }
-                if (!IsFinished && !startedMusic && gameTime.TotalGameTime > tsb)
+                if (!IsFinished && !startedMusic && gameTime.TotalGameTime > musicStartTime)
                 {
                     startedMusic = true;
                     IntroMusicA.Play();

@@ -288,7 +288,7 @@ namespace Obvofen.Core.Factories.Scenes
 
             }, "Go back to the previous menu.");
 
-            // add static hint texts, in place of those of an earlier build
+            // add static hint texts, in place of those a previous LoadMenu added
             UI.Children.Remove(this.HintA);
             UI.Children.Remove(this.HintB);
             UI.Children.Add(this.HintA = new HintElement(UI, Buttons.A, "Select", new Point(130, 660)));

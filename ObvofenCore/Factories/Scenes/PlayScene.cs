@@ -68,7 +68,7 @@ namespace Obvofen.Core.Factories.Scenes
 
         internal LabelElement LabelTimeTaken;
         internal LabelElement LabelKills;
-        internal LabelElement labelElement1;
+        internal LabelElement LabelStageResult;
 
         internal MenuButtonElement[]      MenuButtons;
         LabelElement                 PauseLabel;
@@ -616,13 +616,13 @@ namespace Obvofen.Core.Factories.Scenes
 
 			float baseX = 130;
 
-			labelElement1 = new LabelElement(UI, UI.Fonts.WascoSans, UIFontSize.Bold24, "Stage Complete", "");
-			labelElement1.X = 130;
-			labelElement1.Y = 100;
+			LabelStageResult = new LabelElement(UI, UI.Fonts.WascoSans, UIFontSize.Bold24, "Stage Complete", "");
+			LabelStageResult.X = 130;
+			LabelStageResult.Y = 100;
 			// baseX moves past each label's measured width plus 100, and each label is then placed
 			// a further 100 to the right.
-			baseX += font.MeasureString(labelElement1.Text).X + 100;
-			hudBacking.Children.Add(labelElement1);
+			baseX += font.MeasureString(LabelStageResult.Text).X + 100;
+			hudBacking.Children.Add(LabelStageResult);
 
 			LabelElement lblTimeTaken = new LabelElement(UI, UI.Fonts.WascoSans, UIFontSize.Bold24, "Time Taken", "");
 			lblTimeTaken.X = (int)baseX + 100;

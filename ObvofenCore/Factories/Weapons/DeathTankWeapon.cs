@@ -7,13 +7,13 @@ namespace Obvofen.Core.Factories.Weapons
 {
     public class DeathTankWeapon : Weapon
     {
-        private const string STR_DUTANK_WEAPON = "DeathTankWeapon";
+        private const string STR_DEATHTANK_WEAPON = "DeathTankWeapon";
         private DeathTankEntity dte;
 
         private TimeSpan mainAccumulation = TimeSpan.Zero;
 
         public DeathTankWeapon(WeaponManager owner, bool isEnabled)
-            : base(owner, 5, STR_DUTANK_WEAPON, isEnabled, false, true, TimeSpan.FromMilliseconds(1000d))
+            : base(owner, 5, STR_DEATHTANK_WEAPON, isEnabled, false, true, TimeSpan.FromMilliseconds(1000d))
         {
             // Scales whatever ammo the base sets up by 2000 and makes that the maximum, so the
             // boss starts full.

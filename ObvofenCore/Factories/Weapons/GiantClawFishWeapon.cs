@@ -8,10 +8,10 @@ namespace Obvofen.Core.Factories.Weapons
 {
     public class GiantClawFishWeapon : Weapon
     {
-        private const string STR_DUTANK_WEAPON = "GiantClawFishWeapon";
+        private const string STR_GIANTCLAWFISH_WEAPON = "GiantClawFishWeapon";
 
         public GiantClawFishWeapon(WeaponManager owner, bool isEnabled)
-            : base(owner, 5, STR_DUTANK_WEAPON, isEnabled, false, true, TimeSpan.FromMilliseconds(250d))
+            : base(owner, 5, STR_GIANTCLAWFISH_WEAPON, isEnabled, false, true, TimeSpan.FromMilliseconds(250d))
         {
             this.Ammo *= 400;
             this.MaxAmmo = this.Ammo;

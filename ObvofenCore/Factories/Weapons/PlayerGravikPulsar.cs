@@ -52,17 +52,17 @@ namespace Obvofen.Core.Factories.Weapons
             thisRotationY = 0.01f;
             ProjectileIndex = 9;
 
-            bool val = false;
+            bool positive = false;
             // Fills 32 spread rotations that alternate in sign, each within 0 to 9 degrees, so a
             // random pick leans left or right about equally.
             for (int a = 0; a < 32; a++)
             {
-                val = !val;
+                positive = !positive;
                 float rand = (float)Engine.Randomizer.NextDouble() * 9;
 
-                float num = val ? rand : -rand;
+                float degrees = positive ? rand : -rand;
 
-                random_transforms[a] = Matrix.CreateRotationY(MathHelper.ToRadians(num));
+                random_transforms[a] = Matrix.CreateRotationY(MathHelper.ToRadians(degrees));
             }
 
             // A short tap fires a fixed pair of shots at -5 and +5 degrees.

@@ -25,8 +25,8 @@ namespace Obvofen.Core.Factories.Weapons
 
             if (ShootIsClicked)
             {
-                OwnerScene.Animations.Enqueue(Animations.AnimationTypes.SpendMoney, OwnerScene.PlayerShip.Position, 2, 0, true);
-                OwnerScene.Animations.Enqueue(Animations.AnimationTypes.SpendMoney, OwnerScene.PlayerShip.Position, 6, 0, true);
+                OwnerScene.Animations.Enqueue(Animations.AnimationTypes.WaverCharger, OwnerScene.PlayerShip.Position, 2, 0, true);
+                OwnerScene.Animations.Enqueue(Animations.AnimationTypes.WaverCharger, OwnerScene.PlayerShip.Position, 6, 0, true);
                 // Ammo is spent here per pulse; the scan below uses the shared collisionShips list
                 // from ProjectilePool.
                 Ammo--;
