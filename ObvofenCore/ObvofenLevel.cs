@@ -53,8 +53,7 @@ namespace Obvofen.Core
                         paths.Add(contentPath);
                         break;
                     case "gmf":
-                        var src = file;
-                        paths.Add(src);
+                        paths.Add(file);
                         break;
                     default: continue;
                 }

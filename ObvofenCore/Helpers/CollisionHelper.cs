@@ -14,8 +14,7 @@ namespace Obvofen.Core.Helpers
             // A vertical plane through the line; it reports any sphere crossing the infinite
             // plane, not just the segment.
             var plane = new Plane(lineFrom, lineTo, lineTo + Vector3.Up);
-            var didcoll = collider.Intersects(plane) == PlaneIntersectionType.Intersecting;
-            return didcoll;
+            return collider.Intersects(plane) == PlaneIntersectionType.Intersecting;
         }
 
         public static bool Test(Vector3 lineFrom, Vector3 lineTo, Vector3 point)

@@ -113,7 +113,7 @@ namespace Obvofen.Core.Managers
                 if (ent != null)
                 {
                     if (ent.UID != scene.PlayerShip.UID)
-                        ents.Add(ent as ShipEntity);
+                        ents.Add(ent);
                 }
             }
         }
@@ -140,7 +140,7 @@ namespace Obvofen.Core.Managers
                     if (ent != null)
                     {
                         if (ent.UID != _Owner.PlayerShip.UID)
-                            ProjectilePool.collisionShips.Add(ent as ShipEntity);
+                            ProjectilePool.collisionShips.Add(ent);
                     }
                 }
 
@@ -158,7 +158,7 @@ namespace Obvofen.Core.Managers
                     if (ent != null)
                     {
                         if (ent.UID != _Owner.PlayerShip.UID)
-                            ProjectilePool.collisionShips.Add(ent as ShipEntity);
+                            ProjectilePool.collisionShips.Add(ent);
                     }
                 }
             }

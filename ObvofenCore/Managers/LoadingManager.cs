@@ -113,7 +113,7 @@ namespace Obvofen.Core.Managers
                 if (modelAsset != null)
                 {
                     ModelAsset = modelAsset;
-                    Model = (DiagramModel)Content.Load<DiagramModelContent>(modelAsset);
+                    Model = Content.Load<DiagramModelContent>(modelAsset);
                     // Names without a case here keep the previous LoadingText.
                     switch (modelAsset.Replace("Models/", ""))
                     {

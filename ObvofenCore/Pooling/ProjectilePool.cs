@@ -103,7 +103,7 @@ namespace Obvofen.Core.Pooling
 			#region Player Projectiles
 
 			ContentManager content = owner.Content;
-			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Laser"), (short) ProjectileType.PlayerLaser,
+			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Laser"), ProjectileType.PlayerLaser,
 				"PlayerLaser", 5, Originator.Player, 0.19f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
@@ -119,7 +119,7 @@ namespace Obvofen.Core.Pooling
 					slot.Position += slot.Trajectory*group.Speed;
 				}));
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Plasma"),
-				(short) ProjectileType.PlayerPlasmaCannon, "PlayerPlasmaCannon", 10, Originator.Player, 0.09f,
+				ProjectileType.PlayerPlasmaCannon, "PlayerPlasmaCannon", 10, Originator.Player, 0.09f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -138,7 +138,7 @@ namespace Obvofen.Core.Pooling
 			#region Enemy Projectiles
 
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Plasma"),
-				(short) ProjectileType.EyeBotPlasmaCannon, "EyeBotPlasmaCannon", 10, Originator.Enemy, 0.09f,
+				ProjectileType.EyeBotPlasmaCannon, "EyeBotPlasmaCannon", 10, Originator.Enemy, 0.09f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -152,7 +152,7 @@ namespace Obvofen.Core.Pooling
 					// Move
 					slot.Position += slot.Trajectory*group.Speed;
 				}));
-			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Generic2"), (short) ProjectileType.QuadBotWeapon,
+			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Generic2"), ProjectileType.QuadBotWeapon,
 				"QuadBotWeapon", 5, Originator.Enemy, 0.06f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
@@ -168,7 +168,7 @@ namespace Obvofen.Core.Pooling
 					slot.Position += slot.Trajectory*group.Speed;
 				}));
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Generic1"),
-				(short) ProjectileType.DuTankWeapon, "DuTankWeapon", 5, Originator.Enemy, 0.09f,
+				ProjectileType.DuTankWeapon, "DuTankWeapon", 5, Originator.Enemy, 0.09f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -183,7 +183,7 @@ namespace Obvofen.Core.Pooling
 					slot.Position += slot.Trajectory*group.Speed;
 				}));
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Generic1"),
-				(short) ProjectileType.ClawFishWeapon, "ClawFishWeapon", 10, Originator.Enemy, 0.09f,
+				ProjectileType.ClawFishWeapon, "ClawFishWeapon", 10, Originator.Enemy, 0.09f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -198,7 +198,7 @@ namespace Obvofen.Core.Pooling
 					slot.Position += slot.Trajectory*group.Speed;
 				}));
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Laser2"),
-				(short)ProjectileType.LaserTurretWeapon, "LaserTurretWeapon", 7, Originator.Enemy, 0.25f,
+				ProjectileType.LaserTurretWeapon, "LaserTurretWeapon", 7, Originator.Enemy, 0.25f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -213,7 +213,7 @@ namespace Obvofen.Core.Pooling
 					slot.Position += slot.Trajectory*group.Speed;
 				}));
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/BugBotSprite"),
-				(short) ProjectileType.BugBotWeapon, "BugBotWeapon", 30, Originator.Enemy, 0.1f,
+				ProjectileType.BugBotWeapon, "BugBotWeapon", 30, Originator.Enemy, 0.1f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -232,7 +232,7 @@ namespace Obvofen.Core.Pooling
 			#region Effects
 
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/RapidLaser"),
-				(short) ProjectileType.PlayerRapidPulveriser, "PlayerRapidPulveriser", 8, Originator.Player, 0.28f,
+				ProjectileType.PlayerRapidPulveriser, "PlayerRapidPulveriser", 8, Originator.Player, 0.28f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -247,7 +247,7 @@ namespace Obvofen.Core.Pooling
 					slot.Position += slot.Trajectory*group.Speed;
 				}));
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Gravik"),
-				(short) ProjectileType.PlayerGravikPulsar, "PlayerGravikPulsar", 30, Originator.Player, 0.28f,
+				ProjectileType.PlayerGravikPulsar, "PlayerGravikPulsar", 30, Originator.Player, 0.28f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -262,7 +262,7 @@ namespace Obvofen.Core.Pooling
 					slot.Position += slot.Trajectory*group.Speed;
 				}));
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/PlasmaBurn"),
-				(short) ProjectileType.PlayerPlasmaBurner, "PlayerPlasmaBurner", 40, Originator.Player, 0.07f,
+				ProjectileType.PlayerPlasmaBurner, "PlayerPlasmaBurner", 40, Originator.Player, 0.07f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -277,7 +277,7 @@ namespace Obvofen.Core.Pooling
 					slot.Position += slot.Trajectory*group.Speed;
 				}));
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Plasma"),
-				(short) ProjectileType.WallTurretCannon, "WallTutrretCannon", 10, Originator.Enemy, 0.09f,
+				ProjectileType.WallTurretCannon, "WallTutrretCannon", 10, Originator.Enemy, 0.09f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -292,7 +292,7 @@ namespace Obvofen.Core.Pooling
 					slot.Position += slot.Trajectory*group.Speed;
 				}));
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Generic1"),
-				(short) ProjectileType.GiantClawFishWeapon, "GiantClawFishWeapon", 10, Originator.Enemy, 0.09f,
+				ProjectileType.GiantClawFishWeapon, "GiantClawFishWeapon", 10, Originator.Enemy, 0.09f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -307,7 +307,7 @@ namespace Obvofen.Core.Pooling
 					slot.Position += slot.Trajectory*group.Speed;
 				}));
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/AdeamusBlast"),
-				(short) ProjectileType.AdeamusBlast, "AdeamusWeapon", 30, Originator.Enemy, 0.09f,
+				ProjectileType.AdeamusBlast, "AdeamusWeapon", 30, Originator.Enemy, 0.09f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -334,7 +334,7 @@ namespace Obvofen.Core.Pooling
 			// A stationary mine with speed 0. The lambda never moves it and only changes its
 			// timers and rotation.
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Proxy"),
-				(short)ProjectileType.PlayerProxy, "PlayerProxy", 200, Originator.Player, 0.0f,
+				ProjectileType.PlayerProxy, "PlayerProxy", 200, Originator.Player, 0.0f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Update has already added this frame to the lifetime. The mine cannot go off
@@ -367,7 +367,7 @@ namespace Obvofen.Core.Pooling
 					slot.RotationY += 0.1f;
 				}));
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/NovaBetty"),
-				(short) ProjectileType.PlayerNovaBetty, "PlayerNovaBetty", 200, Originator.Player, 0.12f,
+				ProjectileType.PlayerNovaBetty, "PlayerNovaBetty", 200, Originator.Player, 0.12f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -391,7 +391,7 @@ namespace Obvofen.Core.Pooling
 					slot.Position += slot.Trajectory*group.Speed;
 				}));
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/NovaBetty"),
-				(short)ProjectileType.EnemyNovaBetty, "DeathTankNovaBetty", 200, Originator.Enemy, 0.1f,
+				ProjectileType.EnemyNovaBetty, "DeathTankNovaBetty", 200, Originator.Enemy, 0.1f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision
@@ -406,7 +406,7 @@ namespace Obvofen.Core.Pooling
 					slot.Position += slot.Trajectory * group.Speed;
 				}));
 			groups.Add(new Group(content.Load<Texture2D>("Sprites/Projectiles/Warhead"),
-				(short)ProjectileType.PlayerWarhead, "PlayerWarhead", 500, Originator.Player, 0.12f,
+				ProjectileType.PlayerWarhead, "PlayerWarhead", 500, Originator.Player, 0.12f,
 				(ref Slot slot, ref Group group, ref PlayScene scene, ref GameTime gameTime) =>
 				{
 					// Collision

@@ -82,9 +82,6 @@ namespace Obvofen.Core.Factories.Elements
         public override void Draw(GameTime gameTime, UserInterface root)
         {
             var pos = new Vector2(Bounds.X, Bounds.Y);
-            float opacity = 1;
-            if (Parent != null)
-                opacity = Parent.MultipliedOpacity;
             if (DropShadow)
             {
                 Vector2 shadowPos = pos + new Vector2(DropShadowOffset, DropShadowOffset);

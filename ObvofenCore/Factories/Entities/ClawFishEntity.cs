@@ -177,8 +177,7 @@ namespace Obvofen.Core.Factories.Entities
             // Blocks a move when the player, shifted by the direction, lies inside the 1-unit
             // sphere around the creature.
             var canMove2 = !(sphere.Contains(Owner.PlayerShip.Position + direction) == Microsoft.Xna.Framework.ContainmentType.Contains);
-            var output = canMove1 && canMove2;
-            return output;
+            return canMove1 && canMove2;
         }
         /// <summary>
         /// Sets the sphere around the tested position before checking.

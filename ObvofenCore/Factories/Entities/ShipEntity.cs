@@ -34,7 +34,7 @@ namespace Obvofen.Core.Factories.Entities {
 		}
 
 		public ShipEntity(PlayScene owner, string diagramAsset, float lineThickness, float scale) :
-			base(owner, (DiagramModel)owner.Content.Load<DiagramModelContent>(diagramAsset)) {
+			base(owner, owner.Content.Load<DiagramModelContent>(diagramAsset)) {
 				this.Scale = new Vector3(scale);
 			this.Weapons = new WeaponManager(this, new Weapon[] { });
 			this.Health = 100;

@@ -128,8 +128,7 @@ namespace Obvofen.Core.Factories.Scenes
         {
             float z = r.Next(360);
             float rotz = MathHelper.ToRadians(z);
-            var dir = Vector3.Transform(Vector3.Up, Matrix.CreateRotationZ(rotz));
-            return dir;
+            return Vector3.Transform(Vector3.Up, Matrix.CreateRotationZ(rotz));
         }
         internal struct IntroParticle
         {

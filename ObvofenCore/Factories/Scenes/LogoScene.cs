@@ -26,7 +26,6 @@ namespace Obvofen.Core.Factories.Scenes
         }
         public override void  LoadContent()
         {
-            var font = UI.Fonts.Moire[UIFontSize.Bold14];
             UI.IsScaled = true;
             // Starting at zero opacity lets BeginUpdate and BeginDraw skip the UI until the fade
             // begins.

@@ -88,7 +88,7 @@ namespace Obvofen.Core.Factories.Scenes
         public override void LoadContent()
         {
             // setup scaling of UI for higher resolution
-            UI.Scale(((Texture2D)Engine.BackBuffer).Width / 1366f);
+            UI.Scale(Engine.BackBuffer.Width / 1366f);
 
             // add background items
             UI.Children.Add(new ImageElement(UI, "Scenes/MainMenu/Background", "BK") {Opacity=0f});
@@ -192,7 +192,7 @@ namespace Obvofen.Core.Factories.Scenes
             // matches by string. So a volume of 0.75 gives "75" and is found, while 0.753 gives
             // "75.3", is not found, and the option stays at index 0.
             optMusic.Option = new MainMenuOption("Volume", optAudio, 0, 100);
-            optMusic.Option.SetCurrentValue((float)(Engine.Settings.MusicVolume * 100f));
+            optMusic.Option.SetCurrentValue(Engine.Settings.MusicVolume * 100f);
             optMusic.Option.Increment = 5;
             optMusic.Option.Postfix = " %";
             optMusic.Option.Changed = delegate 

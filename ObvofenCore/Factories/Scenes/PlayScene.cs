@@ -569,7 +569,7 @@ namespace Obvofen.Core.Factories.Scenes
                 {
                     // The width is recomputed only when health changes; for example, 1520 wide at
                     // 40 of 80 health gives 760.
-                    bossBarRectB.Width = (int)((float)bossBarRectA.Width * (bossEntity.Health / bossMaxHealth));
+                    bossBarRectB.Width = (int)(bossBarRectA.Width * (bossEntity.Health / bossMaxHealth));
 
                     bossLastHealth = bossEntity.Health;
                 }
@@ -600,7 +600,7 @@ namespace Obvofen.Core.Factories.Scenes
 			// unless the selected index is -1.
 			if(HudWeaponIndex == PlayerShip.Weapons.SelectedIndex) return;
             // The displayed number is the raw zero-based slot index.
-            HudWeapon = string.Format("{0} - {1}", ((int)PlayerShip.Weapons.SelectedIndex), PlayerShip.Weapons.SelectedWeapon.Name.ToUpper());
+            HudWeapon = string.Format("{0} - {1}", PlayerShip.Weapons.SelectedIndex, PlayerShip.Weapons.SelectedWeapon.Name.ToUpper());
 		}
 		void LoadContentUI()
 		{

@@ -349,7 +349,6 @@ namespace Obvofen.Core.Factories.Scenes
 		
 		private MenuButtonElement FindButton(int x, int y)
 		{
-			MenuButtonElement button = null;
             for (int i=0; i<menuButtons.Count; i++)
 			{
 				if (menuButtons[i].Bounds.Contains(x, y))
@@ -358,7 +357,7 @@ namespace Obvofen.Core.Factories.Scenes
 				}
 			}
 			
-			return button;
+			return null;
 		}
 
         /// <summary>

@@ -217,7 +217,7 @@ namespace Obvofen.Core.Factories.Scenes
 
             for (int i = 0; i < menuButtons.Count(); i++)
             {
-                menuButtons[i].OffsetX = (int)((float)xSlideOffset * xSlideAcceleration);
+                menuButtons[i].OffsetX = (int)(xSlideOffset * xSlideAcceleration);
             }
             #endregion
 
@@ -229,8 +229,6 @@ namespace Obvofen.Core.Factories.Scenes
 
         private MenuButtonElement FindButton(int x, int y)
         {
-            MenuButtonElement result = null;
-
             for (int i = 0; i < menuButtons.Count; i++)
             {
                 if (menuButtons[i].Bounds.Contains(x, y))
@@ -238,7 +236,7 @@ namespace Obvofen.Core.Factories.Scenes
             }
 
 
-            return result;
+            return null;
         }
 
         /// <summary>
