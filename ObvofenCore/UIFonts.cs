@@ -66,11 +66,9 @@ namespace Obvofen.Core
 
         public void Add(string fontName)
         {
-            // default(UIFontSize) is the enum member with value 0, so the first asset loaded is
-            // whichever size that member names.
             UIFontSize[] sizes = new UIFontSize[7]
             {
-                default(UIFontSize),
+                UIFontSize.Regular12,
                 UIFontSize.Regular14,
                 UIFontSize.Regular16,
                 UIFontSize.Bold12,

@@ -1079,8 +1079,8 @@ namespace Obvofen.Core.Pooling
 					return true;
 				}
 				Sphere.Radius = 0.5f;
-				// Group 12 gets a larger target radius of 0.8 instead of 0.5.
-				if (group.GroupID == 12)
+				// The Adeamus blast gets a larger target radius of 0.8 instead of 0.5.
+				if (group.GroupID == ProjectileType.AdeamusBlast)
 				{
 					Sphere.Radius = 0.8f;
 				}

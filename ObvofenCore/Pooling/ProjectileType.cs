@@ -3,7 +3,7 @@ namespace Obvofen.Core
     /// <summary>
     /// The group ids of the projectile groups ProjectilePool.Create registers; a shot is updated,
     /// drawn and tested only under an id a group holds. The ids run in the order Create adds the
-    /// groups, with the Eye Bot's cannon last, and agree with the literal ids weapons shoot.
+    /// groups, with the Eye Bot's cannon last.
     /// </summary>
     public static class ProjectileType
     {

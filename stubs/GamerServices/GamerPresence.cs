@@ -8,11 +8,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         InSurvivalGame,
         Paused,
         Winning,
-
-        /// <summary>
-        /// The roster menu names this mode by its number.
-        /// </summary>
-        AtMenu = 46
+        AtMenu
     }
 
     public sealed class GamerPresence

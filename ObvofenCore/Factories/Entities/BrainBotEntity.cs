@@ -217,7 +217,7 @@ namespace Obvofen.Core.Factories.Entities
             // so they leave the boss's own bounds.
             Vector3 direction = Vector3.Transform(Vector3.Forward, Matrix.CreateRotationY(MathHelper.ToRadians(RotationY + 180f)));
             Vector3 start = Position + direction;
-            Owner.Projectiles.Shoot((short)12, ref start, ref direction, 0f, ref shootScale);
+            Owner.Projectiles.Shoot(ProjectileType.AdeamusBlast, ref start, ref direction, 0f, ref shootScale);
         }
     }
 }

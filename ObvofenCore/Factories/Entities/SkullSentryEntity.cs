@@ -394,7 +394,7 @@ namespace Obvofen.Core.Factories.Entities
                 Matrix.CreateRotationY(MathHelper.ToRadians(RotationY + 180)));
             Vector3 position = Position + direction;
 
-            Owner.Projectiles.Shoot((short)10, ref position, ref direction, 0, ref shootScale);
+            Owner.Projectiles.Shoot(ProjectileType.WallTurretCannon, ref position, ref direction, 0, ref shootScale);
         }
 
         protected override void Dispose(bool disposing)

@@ -40,7 +40,7 @@ namespace Obvofen.Core.Factories.Scenes
         #endregion
 
         /// <summary>
-        /// Seven lines; NextCredit wraps its index at 7, so the two must change together.
+        /// Shown one at a time by NextCredit, which wraps back to the first line after the last.
         /// </summary>
         private string[] creditLines = new string[7]
         {
@@ -273,7 +273,7 @@ namespace Obvofen.Core.Factories.Scenes
             // index 0 is the first credit shown.
             creditLineIndex++;
 
-            if (creditLineIndex == 7)
+            if (creditLineIndex == creditLines.Length)
             {
                 creditLineIndex = 0;
             }

@@ -238,8 +238,7 @@ namespace Obvofen.Core.Factories.Scenes
             // The enum value passed in only supplies the type; the shown value always starts at
             // index 0.
             optVibrate.Option = new MainMenuOption("EnableVibrate", optVibrate, OptionYesNo.Yes);
-            // Casting 1/0 to OptionYesNo relies on Yes and No having those underlying values.
-            optVibrate.Option.SetCurrentValue((OptionYesNo)(Engine.Input.IsVibrationEnabled ? 1 : 0));
+            optVibrate.Option.SetCurrentValue(Engine.Input.IsVibrationEnabled ? OptionYesNo.Yes : OptionYesNo.No);
             optVibrate.Option.Changed = delegate { 
                 Engine.Input.IsVibrationEnabled = optVibrate.Option.GetValue<OptionYesNo>() == OptionYesNo.Yes;
                 Sounds.Play("Blip2");
@@ -250,7 +249,7 @@ namespace Obvofen.Core.Factories.Scenes
             optVibrate.OnSelect = delegate 
             {
                 Engine.Input.IsVibrationEnabled = !Engine.Input.IsVibrationEnabled;
-                optVibrate.Option.SetCurrentValue((OptionYesNo)(Engine.Input.IsVibrationEnabled ? 1 : 0));
+                optVibrate.Option.SetCurrentValue(Engine.Input.IsVibrationEnabled ? OptionYesNo.Yes : OptionYesNo.No);
             };
 
             // back button to go to previous menu

@@ -379,7 +379,7 @@ namespace Obvofen.Core.Factories.Scenes
                 UI.Children["Logo"].Opacity = .7f;
             }
 
-            Engine.SetPresence((GamerPresenceMode)46);
+            Engine.SetPresence(GamerPresenceMode.AtMenu);
         }
 
         private void PlaySelectedLevel()

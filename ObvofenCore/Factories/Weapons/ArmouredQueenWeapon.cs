@@ -108,7 +108,7 @@ namespace Obvofen.Core.Factories.Weapons
                         // and queen share a position, normalizing a zero vector gives NaN.
                         Vector3 speed = Vector3.Normalize(this.OwnerScene.PlayerShip.Position - this.Owner.Master.Position) * 1.6f;
                         Vector3 projScale = new Vector3(1.0f);
-                        this.OwnerScene.Projectiles.Shoot((short)12, ref this.Owner.Master.Position, ref speed, 0.0f, ref projScale);
+                        this.OwnerScene.Projectiles.Shoot(ProjectileType.AdeamusBlast, ref this.Owner.Master.Position, ref speed, 0.0f, ref projScale);
                     }
 
                     break;

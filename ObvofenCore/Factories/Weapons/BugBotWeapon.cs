@@ -53,7 +53,7 @@ namespace Obvofen.Core.Factories.Weapons
                     Vector3 position = Owner.Master.Position + (Vector3.Forward*2);
                     Vector3 direction = Vector3.Normalize
                         (OwnerScene.PlayerShip.Position - Owner.Master.Position);
-                    OwnerScene.Projectiles.Shoot((short)6, ref position, direction, 0);
+                    OwnerScene.Projectiles.Shoot(ProjectileType.BugBotWeapon, ref position, direction, 0);
                     OwnerScene.Sounds.Play("GravikRelease", 1);
                 }
             }

@@ -40,7 +40,7 @@ namespace Obvofen.Core.Factories.Weapons {
 			// accumulator each shot.
 			if (ShootIsDown && AccumulatedFireTime > FireRate) {
 				AccumulatedFireTime = TimeSpan.Zero;
-				OwnerScene.Projectiles.Shoot(0, ref Owner.Master.Position, ref rot, Owner.Master.RotationY);
+				OwnerScene.Projectiles.Shoot(ProjectileType.PlayerLaser, ref Owner.Master.Position, ref rot, Owner.Master.RotationY);
 				Owner.Master.Owner.Sounds.Play(LASER, 1f, 0, 0.3f);
 				Ammo--;
 				if (Ammo < 0) {
@@ -49,7 +49,7 @@ namespace Obvofen.Core.Factories.Weapons {
 				}
 			} else if (ShootIsClicked) {
 				AccumulatedFireTime = TimeSpan.Zero;
-				OwnerScene.Projectiles.Shoot(0, ref Owner.Master.Position, ref rot, Owner.Master.RotationY);
+				OwnerScene.Projectiles.Shoot(ProjectileType.PlayerLaser, ref Owner.Master.Position, ref rot, Owner.Master.RotationY);
 				Owner.Master.Owner.Sounds.Play(LASER, 1f, 0, 0.3f);
 				Ammo--;
 				if (Ammo < 0)

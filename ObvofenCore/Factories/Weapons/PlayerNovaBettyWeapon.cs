@@ -53,9 +53,9 @@ namespace Obvofen.Core.Factories.Weapons
 
             if (IsPlayerWeapon && ShootIsClicked)
             {
-                // Projectile 14 is fired here, not the ProjectileIndex value of 15 set in the
-                // constructor.
-                this.OwnerScene.Projectiles.Shoot(14, ref this.Owner.Master.Position, ref rot, Owner.Master.RotationY, ref scale);
+                // The PlayerNovaBetty group (14) is fired here, not the ProjectileIndex value of 15
+                // set in the constructor.
+                this.OwnerScene.Projectiles.Shoot(ProjectileType.PlayerNovaBetty, ref this.Owner.Master.Position, ref rot, Owner.Master.RotationY, ref scale);
                 OwnerScene.Sounds.Play("GravikRelease", 1f);
                 Engine.Input.Vibrate(1.6f, 1.6f);
                 Ammo--;

@@ -43,7 +43,7 @@ namespace Obvofen.Core.Factories.Weapons
                 AccumulatedFireTime = TimeSpan.Zero;
                 // Shots start at the owner's position and rotation with a fixed forward direction
                 // and 0.4 scale.
-                OwnerScene.Projectiles.Shoot((short)13, ref Owner.Master.Position, ref rot, Owner.Master.RotationY, ref scale);
+                OwnerScene.Projectiles.Shoot(ProjectileType.PlayerProxy, ref Owner.Master.Position, ref rot, Owner.Master.RotationY, ref scale);
                 Ammo--;
 
                 if (Ammo < 0)
