@@ -52,13 +52,13 @@ namespace TalreNo
         {
             // Throws if there is no mesh with this name, because the lookup result is used
             // directly.
-            var pos = diagram[meshName].Indices;
+            var indices = diagram[meshName].Indices;
             var list = new List<BoundingSphere>();
 
-            for (int i = 0; i < pos.Length; i += 2)
+            for (int i = 0; i < indices.Length; i += 2)
             {
-                Vector3 posA = diagram.Positions[pos[i + 0]];
-                Vector3 posB = diagram.Positions[pos[i + 1]];
+                Vector3 posA = diagram.Positions[indices[i + 0]];
+                Vector3 posB = diagram.Positions[indices[i + 1]];
 
                 float dist = Vector3.Distance(posA, posB);
 

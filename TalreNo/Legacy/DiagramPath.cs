@@ -102,15 +102,16 @@ namespace TalreNo.Legacy
         {
             // Backward mirrors the weight: 0.25 is sampled as 0.75.
             double newWeight = (this.Direction == DiagramPathDirection.Forward ? 
-                                (double)weight : 1 - (double)weight);
+                                weight : 1 - weight);
 
             // Confine resulting index
-            double dbl = (this.Elements.Count - 1) * (double)newWeight;
-            // With 5 elements and weight 0.6, dbl = 4 × 0.6 = 2.4, so index1 = 2, index2 = 3 and t
-            // = 0.4. At weight 1, dbl = 4, index2 wraps to 0 and t = 0, giving the last element.
-            int index1 = (int)dbl;
+            double exactIndex = (this.Elements.Count - 1) * newWeight;
+            // With 5 elements and weight 0.6, exactIndex = 4 × 0.6 = 2.4, so index1 = 2, index2 = 3
+            // and t = 0.4. At weight 1, exactIndex = 4, index2 wraps to 0 and t = 0, giving the
+            // last element.
+            int index1 = (int)exactIndex;
             int index2 = (index1 + 1 < this.Elements.Count) ? index1 + 1 : 0;
-            double t = dbl - index1;
+            double t = exactIndex - index1;
 
             // Roll-over if needed
             int trueIndex1 = index1, trueIndex2 = index2;

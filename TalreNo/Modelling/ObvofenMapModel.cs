@@ -92,12 +92,12 @@ namespace TalreNo.Modelling
                 var leftRot = Matrix.CreateRotationY(rot + MathHelper.PiOver2);
                 var rightRot = Matrix.CreateRotationY(rot - MathHelper.PiOver2);
 
-                var body = Matrix.CreateScale(thickness, 1, thickness);
+                var capScale = Matrix.CreateScale(thickness, 1, thickness);
                 // The body is thickness wide and as long as the segment, e.g. a segment of length
                 // 3 with thickness 0.1 scales the body to 0.1 x 1 x 3.
-                var capScale = Matrix.CreateScale(thickness, 1, dist);
+                var bodyScale = Matrix.CreateScale(thickness, 1, dist);
 
-                var conj = (capScale * leftRot) * Matrix.CreateTranslation(mid);
+                var conj = (bodyScale * leftRot) * Matrix.CreateTranslation(mid);
 
                 // Vertices are unshared: every index emits a fresh vertex, and its index equals
                 // its position in the list.
@@ -115,7 +115,7 @@ namespace TalreNo.Modelling
                 // LineBody and LineCap have matching triangle counts.
                 primitives += 2;
 
-                var leftCapConj = leftRot * body * Matrix.CreateTranslation(pos1);
+                var leftCapConj = leftRot * capScale * Matrix.CreateTranslation(pos1);
 
                 foreach (short index in LineCap.Indices)
                 {
@@ -128,7 +128,7 @@ namespace TalreNo.Modelling
                 primitives += 8;
                 
                 // The right cap is turned the opposite way so that it faces outward at pos2.
-                var rightCapConj = rightRot * body * Matrix.CreateTranslation(pos2);
+                var rightCapConj = rightRot * capScale * Matrix.CreateTranslation(pos2);
 
                 foreach (short index in LineCap.Indices)
                 {
